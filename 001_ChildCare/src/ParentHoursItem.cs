@@ -751,7 +751,7 @@ namespace ChildCare
       SqlConnection myConnection = null;
       try
       {
-        myConnection = IdLibrary.OpenDbConnection((SqlConnection)null, aDbName, aUserID, aPassword);
+        myConnection = IdLibrary.OpenDbConnection(null, aDbName, aUserID, aPassword);
         if (myConnection == null)
         {
           logger.Error("TestDatabase: Can't open connection to database '" + aDbName + "'");

@@ -195,7 +195,7 @@ namespace ChildCare
                 if (conn == null)
                 {
                     UpdateStatus($"{aType} Error: Failed to open database", true);
-                    return IdLibrary.TriResult.FAILURE;
+                    return IdLibrary.TriResult.FAIL;
                 }
 
                 if (aUseTransaction)
@@ -216,7 +216,7 @@ namespace ChildCare
                     }
                     conn.Close();
                     conn = null;
-                    return IdLibrary.TriResult.FAILURE;
+                    return IdLibrary.TriResult.FAIL;
                 }
 
                 // Success:
@@ -244,7 +244,7 @@ namespace ChildCare
                     conn.Close();
                     conn = null;
                 }
-                return IdLibrary.TriResult.FAILURE;
+                return IdLibrary.TriResult.FAIL;
             }
         }
 
