@@ -245,9 +245,10 @@ namespace ChildCare
             if (  aLevel == LogLevel.Warn && logger.IsWarnEnabled)
                 return true ;
 
-            // Error always reports true, whatever the logger's configuration; Fatal and any other
-            // level report false.
-            if (  aLevel == LogLevel.Error)
+            if (  aLevel == LogLevel.Error && logger.IsErrorEnabled)
+                return true ;
+
+            if (  aLevel == LogLevel.Fatal && logger.IsFatalEnabled)
                 return true ;
 
             return false ;
