@@ -393,7 +393,7 @@ namespace ChildCare
 			return(CreateTable(aTableName,null,null,
 				"OfficeDemo",
 				"OfficeDemoUser",
-				"CHANGE_ME_PASSWORD"));
+				IdLibrary.DEFT_USERPASSWORD));
 		}
 
 		public static IdLibrary.TriResult CreateTable(string aTableName, SqlConnection aConnection)
@@ -463,7 +463,7 @@ namespace ChildCare
 			return(DropTable(aTableName,null,null,
 				"OfficeDemo",
 				"OfficeDemoUser",
-				"CHANGE_ME_PASSWORD"));
+				IdLibrary.DEFT_USERPASSWORD));
 		}
 
 		public static IdLibrary.TriResult DropTable(string aTableName, SqlConnection aConnection)
@@ -540,7 +540,7 @@ namespace ChildCare
 			return(InsertRecord(aTableName,null,null,
 				"OfficeDemo",
 				"OfficeDemoUser",
-				"CHANGE_ME_PASSWORD"));
+				IdLibrary.DEFT_USERPASSWORD));
 		}
 
 		public IdLibrary.TriResult InsertRecord(string aTableName, SqlConnection aConnection)
@@ -614,7 +614,7 @@ namespace ChildCare
 			return(UpdateRecordByLowerId(aTableName,null,null,
 				"OfficeDemo",
 				"OfficeDemoUser",
-				"CHANGE_ME_PASSWORD"));
+				IdLibrary.DEFT_USERPASSWORD));
 		}
 
 		public IdLibrary.TriResult UpdateRecordByLowerId(string aTableName, SqlConnection aConnection)
@@ -688,7 +688,7 @@ namespace ChildCare
 			return(DeleteRecordByWhere(aTableName,null,null,
 				"OfficeDemo",
 				"OfficeDemoUser",
-				"CHANGE_ME_PASSWORD",
+				IdLibrary.DEFT_USERPASSWORD,
 				aWhereClause));
 		}
 

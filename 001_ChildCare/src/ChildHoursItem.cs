@@ -415,7 +415,7 @@ namespace ChildCare
         // Handy utility to create a table of this type
         public static TriResult CreateTable(string aTableName)
         {
-            return CreateTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return CreateTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
         }
 
         // Handy utility to create a table of this type
@@ -485,7 +485,7 @@ namespace ChildCare
         // Handy utility to drop a table of this type
         public static TriResult DropTable(string aTableName)
         {
-            return DropTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return DropTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
         }
 
         // Handy utility to drop a table of this type
@@ -549,7 +549,7 @@ namespace ChildCare
         // Handy utility to insert a record based on this class' data values
         public TriResult InsertRecord(string aTableName)
         {
-            return InsertRecord(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return InsertRecord(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
         }
 
         // Handy utility to insert a record based on this class' data values
@@ -625,7 +625,7 @@ namespace ChildCare
         // Handy utility to update a record based on this class' data values
         public TriResult UpdateRecordByLowerId(string aTableName)
         {
-            return UpdateRecordByLowerId(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return UpdateRecordByLowerId(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
         }
 
         // Handy utility to update a record based on this class' data values
@@ -701,7 +701,7 @@ namespace ChildCare
         // Handy utility to delete all records of this type in a table by where clause
         public TriResult DeleteRecordByWhere(string aTableName, string aWhereClause)
         {
-            return DeleteRecordByWhere(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD", aWhereClause);
+            return DeleteRecordByWhere(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD, aWhereClause);
         }
 
         // Handy utility to delete all records of this type in a table by where clause

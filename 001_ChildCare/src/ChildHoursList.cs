@@ -664,7 +664,7 @@ namespace ChildCare
 
         public static TriResult CreateTable ( String aTableName )
         {
-            return CreateTable ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return CreateTable ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD );
         }
 
         public static TriResult CreateTable ( String aTableName, SqlConnection aConnection )
@@ -726,7 +726,7 @@ namespace ChildCare
 
         public static TriResult DropTable ( String aTableName )
         {
-            return DropTable ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return DropTable ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD );
         }
 
         public static TriResult DropTable ( String aTableName, SqlConnection aConnection )
@@ -795,7 +795,7 @@ namespace ChildCare
 
         public TriResult InsertRecord ( string aTableName )
         {
-            return InsertRecord ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return InsertRecord ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD );
         }
 
         public TriResult InsertRecord ( string aTableName, SqlConnection aConnection )
@@ -869,7 +869,7 @@ namespace ChildCare
 
         public TriResult UpdateRecordByLowerId ( string aTableName )
         {
-            return UpdateRecordByLowerId ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return UpdateRecordByLowerId ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD );
         }
 
         public TriResult UpdateRecordByLowerId ( string aTableName, SqlConnection aConnection )
@@ -945,7 +945,7 @@ namespace ChildCare
 
         public TriResult DeleteRecordByLowerId ( string aTableName )
         {
-            return DeleteRecordByWhere ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD", "LowerID = '"+SqlQuote(mLowerID)+"'" );
+            return DeleteRecordByWhere ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, "LowerID = '"+SqlQuote(mLowerID)+"'" );
         }
 
         public TriResult DeleteRecordByLowerId ( string aTableName, SqlConnection aConnection )
@@ -985,7 +985,7 @@ namespace ChildCare
 
         public TriResult DeleteRecordByWhere ( string aTableName, string aWhereClause )
         {
-            return DeleteRecordByWhere ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD", aWhereClause );
+            return DeleteRecordByWhere ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, aWhereClause );
         }
 
         public TriResult DeleteRecordByWhere ( string aTableName, SqlConnection aConnection, string aWhereClause )

@@ -328,7 +328,7 @@ namespace ChildCare
 
     public static TriResult CreateTable(String aTableName)
     {
-      return CreateTable(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return CreateTable(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
     }
     public static TriResult CreateTable(String aTableName, SqlConnection aConnection)
     {
@@ -382,7 +382,7 @@ namespace ChildCare
 
     public static TriResult DropTable(String aTableName)
     {
-      return DropTable(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return DropTable(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
     }
     public static TriResult DropTable(String aTableName, SqlConnection aConnection)
     {
@@ -433,7 +433,7 @@ namespace ChildCare
 
     public TriResult InsertRecord(String aTableName)
     {
-      return InsertRecord(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return InsertRecord(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
     }
     public TriResult InsertRecord(String aTableName, SqlConnection aConnection)
     {
@@ -493,7 +493,7 @@ namespace ChildCare
 
     public TriResult UpdateRecordByLowerId(String aTableName)
     {
-      return UpdateRecordByLowerId(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return UpdateRecordByLowerId(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
     }
     public TriResult UpdateRecordByLowerId(String aTableName, SqlConnection aConnection)
     {
@@ -556,7 +556,7 @@ namespace ChildCare
 
     public TriResult DeleteRecordByWhere(String aTableName, String aWhereClause)
     {
-      return DeleteRecordByWhere(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "<password>", aWhereClause);
+      return DeleteRecordByWhere(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD, aWhereClause);
     }
     public TriResult DeleteRecordByWhere(String aTableName, SqlConnection aConnection, String aWhereClause)
     {
