@@ -153,8 +153,10 @@ class Session
                 }
             }
         }
-        catch (Exception ex) when (ex is IOException || ex is SocketException)
+        catch (Exception ex)
         {
+            if (!(ex is IOException || ex is SocketException))
+                Console.WriteLine("Session ended: " + ex.Message);
         }
         finally
         {
