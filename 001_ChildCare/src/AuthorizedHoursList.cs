@@ -24,7 +24,7 @@ namespace ChildCare
 
         private const string DB_NAME = "OfficeDemo";
         private const string DB_USER_ID = "OfficeDemoUser";
-        private const string DB_PASSWORD = "<db-password>";
+        private static readonly string DB_PASSWORD = IdLibrary.DEFT_USERPASSWORD;
 
         private string mUpperID;
         private string mLowerID;

@@ -3,6 +3,7 @@ using System.IO ;
 using System.Text ;
 using System.Xml.Serialization ;
 using System.Data.SqlClient ;
+using System.Configuration ;
 using NLog ;
 
 namespace ChildCare
@@ -19,7 +20,10 @@ namespace ChildCare
 
         public const string DEFT_DBNAME  = "OfficeDemo" ;
         public const string DEFT_USERID  = "OfficeDemoUser" ;
-        public const string DEFT_USERPASSWORD = "<db-password>" ;
+        // The password is a setting, not part of the build: DbPassword in ChildCare.Data.dll.config
+        // beside this library.
+        public static readonly string DEFT_USERPASSWORD = ConfigurationManager.OpenExeConfiguration(
+            typeof(IdLibrary).Assembly.Location).AppSettings.Settings["DbPassword"]?.Value ;
 
         #region General functions
 

@@ -470,7 +470,7 @@ namespace ChildCare {
     }
 
     static public TriResult CreateTable(string aTableName) {
-      return CreateTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return CreateTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     static public TriResult CreateTable(string aTableName, SqlConnection aConnection) {
@@ -478,7 +478,7 @@ namespace ChildCare {
         logger.Error("CreateTable: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return CreateTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return CreateTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     static public TriResult CreateTable(string aTableName, SqlConnection aConnection, SqlTransaction aTrans) {
@@ -490,7 +490,7 @@ namespace ChildCare {
         logger.Error("CreateTable: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return CreateTable(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return CreateTable(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     static public TriResult CreateTable(string aTableName, string aDbName, string aUserID, string aPassword) {
@@ -519,7 +519,7 @@ namespace ChildCare {
     }
 
     static public TriResult DropTable(string aTableName) {
-      return DropTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return DropTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     static public TriResult DropTable(string aTableName, SqlConnection aConnection) {
@@ -527,7 +527,7 @@ namespace ChildCare {
         logger.Error("DropTable: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return DropTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return DropTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     static public TriResult DropTable(string aTableName, SqlConnection aConnection, SqlTransaction aTrans) {
@@ -539,7 +539,7 @@ namespace ChildCare {
         logger.Error("DropTable: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return DropTable(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return DropTable(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     static public TriResult DropTable(string aTableName, string aDbName, string aUserID, string aPassword) {
@@ -563,7 +563,7 @@ namespace ChildCare {
     }
 
     public TriResult InsertRecord(string aTableName) {
-      return this.InsertRecord(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return this.InsertRecord(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     public TriResult InsertRecord(string aTableName, SqlConnection aConnection) {
@@ -571,7 +571,7 @@ namespace ChildCare {
         logger.Error("InsertRecord: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return this.InsertRecord(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return this.InsertRecord(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     public TriResult InsertRecord(string aTableName, SqlConnection aConnection, SqlTransaction aTrans) {
@@ -583,7 +583,7 @@ namespace ChildCare {
         logger.Error("InsertRecord: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return this.InsertRecord(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return this.InsertRecord(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     public TriResult InsertRecord(string aTableName, string aDbName, string aUserID, string aPassword) {
@@ -621,7 +621,7 @@ namespace ChildCare {
     }
 
     public TriResult UpdateRecordByLowerId(string aTableName) {
-      return this.UpdateRecordByLowerId(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return this.UpdateRecordByLowerId(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     public TriResult UpdateRecordByLowerId(string aTableName, SqlConnection aConnection) {
@@ -629,7 +629,7 @@ namespace ChildCare {
         logger.Error("UpdateRecord: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return this.UpdateRecordByLowerId(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return this.UpdateRecordByLowerId(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     public TriResult UpdateRecordByLowerId(string aTableName, SqlConnection aConnection, SqlTransaction aTrans) {
@@ -641,7 +641,7 @@ namespace ChildCare {
         logger.Error("UpdateRecordByLowerId: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return this.UpdateRecordByLowerId(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+      return this.UpdateRecordByLowerId(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
     }
 
     public TriResult UpdateRecordByLowerId(string aTableName, string aDbName, string aUserID, string aPassword) {
@@ -679,7 +679,7 @@ namespace ChildCare {
     }
 
     public TriResult DeleteRecordByLowerId(string aTableName) {
-      return this.DeleteRecordByWhere(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "<db-password>", "LowerID = '" + SqlQuote(mLowerID) + "'");
+      return this.DeleteRecordByWhere(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, "LowerID = '" + SqlQuote(mLowerID) + "'");
     }
 
     public TriResult DeleteRecordByLowerId(string aTableName, SqlConnection aConnection) {
@@ -687,7 +687,7 @@ namespace ChildCare {
         logger.Error("DeleteRecordByLowerId: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return this.DeleteRecordByWhere(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "<db-password>", "LowerID = '" + SqlQuote(mLowerID) + "'");
+      return this.DeleteRecordByWhere(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, "LowerID = '" + SqlQuote(mLowerID) + "'");
     }
 
     public TriResult DeleteRecordByLowerId(string aTableName, SqlConnection aConnection, SqlTransaction aTrans) {
@@ -699,7 +699,7 @@ namespace ChildCare {
         logger.Error("DeleteRecordByLowerId: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return this.DeleteRecordByWhere(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "<db-password>", "LowerID = '" + SqlQuote(mLowerID) + "'");
+      return this.DeleteRecordByWhere(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, "LowerID = '" + SqlQuote(mLowerID) + "'");
     }
 
     public TriResult DeleteRecordByLowerId(string aTableName, string aDbName, string aUserID, string aPassword) {
@@ -711,7 +711,7 @@ namespace ChildCare {
     }
 
     public TriResult DeleteRecordByWhere(string aTableName, string aWhereClause) {
-      return this.DeleteRecordByWhere(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "<db-password>", aWhereClause);
+      return this.DeleteRecordByWhere(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, aWhereClause);
     }
 
     public TriResult DeleteRecordByWhere(string aTableName, SqlConnection aConnection, string aWhereClause) {
@@ -719,7 +719,7 @@ namespace ChildCare {
         logger.Error("DeleteRecord: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return this.DeleteRecordByWhere(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "<db-password>", aWhereClause);
+      return this.DeleteRecordByWhere(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, aWhereClause);
     }
 
     public TriResult DeleteRecordByWhere(string aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aWhereClause) {
@@ -731,7 +731,7 @@ namespace ChildCare {
         logger.Error("DeleteRecord: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return this.DeleteRecordByWhere(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "<db-password>", aWhereClause);
+      return this.DeleteRecordByWhere(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, aWhereClause);
     }
 
     public TriResult DeleteRecordByWhere(string aTableName, string aDbName, string aUserID, string aPassword, string aWhereClause) {

@@ -191,7 +191,7 @@ namespace ChildCare
             SqlTransaction trans = null;
             try
             {
-                conn = IdLibrary.OpenDbConnection(null, "OfficeDemo", "OfficeDemoUser", "<db-password>");
+                conn = IdLibrary.OpenDbConnection(null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
                 if (conn == null)
                 {
                     UpdateStatus($"{aType} Error: Failed to open database", true);

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using Xunit;
 using TriResult = ChildCare.IdLibrary.TriResult;
 
@@ -227,6 +230,15 @@ namespace ChildCare.Tests
                 Assert.True(pair[1](true));
                 Assert.True(pair[1](true));
             }
+        }
+
+        [Fact]
+        public void ThePassword_IsASetting_InNoAssembly()
+        {
+            Encoding latin1 = Encoding.GetEncoding(28591);
+            string password = latin1.GetString(Encoding.Unicode.GetBytes(IdLibrary.DEFT_USERPASSWORD));
+            foreach (Assembly assembly in new[] { typeof(IdLibrary).Assembly, typeof(ParentHoursEditor).Assembly })
+                Assert.False(latin1.GetString(File.ReadAllBytes(assembly.Location)).Contains(password), assembly.GetName().Name);
         }
 
         [Fact]
