@@ -1594,8 +1594,8 @@ namespace ChildCare
                     }
                     if (rslt == TriResult.NOTFOUND)
                     {
-                        if (mTheList.Count > 0) rslt = TriResult.SUCCESS;
-                        else rslt = TriResult.NOTFOUND;
+                        // No more items; a record with none is still found
+                        rslt = TriResult.SUCCESS;
                         break;
                     }
                     mTheList.Add(new AuthorizedHoursItem(hoursItem));
@@ -1609,7 +1609,7 @@ namespace ChildCare
                     if (curObj.SqlSelectSubrecords(aConnection) == TriResult.FAIL) return TriResult.FAIL;
                 }
 
-                // Will return success or notfound
+                // Will return success
                 return (rslt);
             }
             catch (Exception ex)

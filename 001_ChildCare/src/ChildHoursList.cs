@@ -1217,8 +1217,8 @@ namespace ChildCare
 
                     if ( readResult == TriResult.NOTFOUND )
                     {
-                        // die when there are no more records.
-                        if ( mTheList.Count > 0 ) readResult = TriResult.SUCCESS; else readResult = TriResult.NOTFOUND;
+                        // die when there are no more records; a record with none is still found.
+                        readResult = TriResult.SUCCESS;
                         break;
                     }
 

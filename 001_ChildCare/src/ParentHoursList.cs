@@ -861,10 +861,8 @@ namespace ChildCare {
             return TriResult.FAIL;
           }
           if (result == TriResult.NOTFOUND) {
-            if (mTheList.Count > 0)
-              result = TriResult.SUCCESS;
-            else
-              result = TriResult.NOTFOUND;
+            // No more items; a record with none is still found
+            result = TriResult.SUCCESS;
             break;
           }
           mTheList.Add(new ParentHoursItem(item));

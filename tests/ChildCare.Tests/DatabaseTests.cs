@@ -138,6 +138,10 @@ namespace ChildCare.Tests
                 Assert.Equal(TriResult.SUCCESS, list.DeleteRecordByLowerId(table, conn));
                 Assert.Equal(TriResult.NOTFOUND, new ParentHoursList { LowerIDValue = list.LowerIDValue }.SqlSelectByLowerId(table, conn));
                 Assert.Equal(TriResult.NOTFOUND, new ParentHoursItem { LowerIDValue = list[0].LowerIDValue }.SqlSelectByLowerId("ParentHoursItem", conn));
+
+                var empty = new ParentHoursList(G(), G(), new List<ParentHoursItem>(), 0, "No items");
+                Assert.Equal(TriResult.SUCCESS, empty.InsertRecord(table, conn));
+                Assert.Equal(TriResult.SUCCESS, new ParentHoursList { LowerIDValue = empty.LowerIDValue }.SqlSelectByLowerId(table, conn));
                 Assert.Equal(TriResult.SUCCESS, ParentHoursList.DropTable(table, conn));
             }
         }
@@ -173,6 +177,10 @@ namespace ChildCare.Tests
                 Assert.Equal(TriResult.SUCCESS, list.DeleteRecordByLowerId(table, conn));
                 Assert.Equal(TriResult.NOTFOUND, new ChildHoursList { LowerIDValue = list.LowerIDValue }.SqlSelectByLowerId(table, conn));
                 Assert.Equal(TriResult.NOTFOUND, new ChildHoursItem { LowerIDValue = list[0].LowerIDValue }.SqlSelectByLowerId("ChildHoursItem", conn));
+
+                var empty = new ChildHoursList(G(), G(), new List<ChildHoursItem>(), 0, "No items");
+                Assert.Equal(TriResult.SUCCESS, empty.InsertRecord(table, conn));
+                Assert.Equal(TriResult.SUCCESS, new ChildHoursList { LowerIDValue = empty.LowerIDValue }.SqlSelectByLowerId(table, conn));
                 Assert.Equal(TriResult.SUCCESS, ChildHoursList.DropTable(table, conn));
             }
         }
@@ -208,6 +216,10 @@ namespace ChildCare.Tests
                 Assert.Equal(TriResult.SUCCESS, list.DeleteRecordByLowerId(table, conn));
                 Assert.Equal(TriResult.NOTFOUND, new AuthorizedHoursList { LowerIDValue = list.LowerIDValue }.SqlSelectByLowerId(table, conn));
                 Assert.Equal(TriResult.NOTFOUND, new AuthorizedHoursItem { LowerIDValue = list[0].LowerIDValue }.SqlSelectByLowerId("AuthorizedHoursItem", conn));
+
+                var empty = new AuthorizedHoursList(G(), G(), new List<AuthorizedHoursItem>(), 0, "No items");
+                Assert.Equal(TriResult.SUCCESS, empty.InsertRecord(table, conn));
+                Assert.Equal(TriResult.SUCCESS, new AuthorizedHoursList { LowerIDValue = empty.LowerIDValue }.SqlSelectByLowerId(table, conn));
                 Assert.Equal(TriResult.SUCCESS, AuthorizedHoursList.DropTable(table, conn));
             }
         }
