@@ -155,7 +155,7 @@ namespace ChildCare
             mUpperID = aFrom.mUpperID;
             mLowerID = aFrom.mLowerID;
             // Each property has its own copy of the list
-            mTheList = new List<AuthorizedHoursItem>(aFrom.mTheList);
+            mTheList = aFrom.mTheList.ConvertAll(item => new AuthorizedHoursItem(item));
             mCurIdx = aFrom.mCurIdx;
             mHeader = aFrom.mHeader;
         }

@@ -107,7 +107,7 @@ namespace ChildCare
         {
             mUpperID = aFrom.mUpperID;
             mLowerID = aFrom.mLowerID;
-            mTheList = new List <ChildHoursItem> (aFrom.mTheList);
+            mTheList = aFrom.mTheList.ConvertAll ( item => new ChildHoursItem ( item ) );
             mCurIdx = aFrom.mCurIdx;
             mHeader = aFrom.mHeader;
         }

@@ -71,7 +71,7 @@ namespace ChildCare {
     public void Set(ParentHoursList aFrom) {
       mUpperID = aFrom.mUpperID;
       mLowerID = aFrom.mLowerID;
-      mTheList = new List<ParentHoursItem>(aFrom.mTheList);
+      mTheList = aFrom.mTheList.ConvertAll(item => new ParentHoursItem(item));
       mCurIdx = aFrom.mCurIdx;
       mHeader = aFrom.mHeader;
     }
