@@ -175,7 +175,7 @@ namespace ChildCare
 
         public AuthorizedHoursItem GetItem (int idx)
         {
-            if (idx >= mTheList.Count) return null;
+            if ((idx < 0) || (idx >= mTheList.Count)) return null;
 
             return (mTheList[idx]);
         }

@@ -88,7 +88,7 @@ namespace ChildCare {
     }
 
     public ParentHoursItem GetItem(int idx) {
-      if (idx >= mTheList.Count)
+      if ((idx < 0) || (idx >= mTheList.Count))
         return null;
       return mTheList[idx];
     }
