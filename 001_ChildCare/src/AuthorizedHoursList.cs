@@ -1433,17 +1433,13 @@ namespace ChildCare
                 String command3;
                 String command;
 
-                // Delete all the sub tables first
-                foreach (AuthorizedHoursItem curObj in mTheList)
+                // Delete the sub table rows of the rows that the where clause matches first
+                rslt = IdLibrary.RunSqlNonQuery("DELETE FROM AuthorizedHoursItem WHERE UpperID IN (SELECT LowerID FROM " + aTableName + " WHERE " + aWhereClause + ");",
+                                                aConnection, aTrans, aDbName, aUserID, aPassword);
+                if (rslt == TriResult.FAIL)
                 {
-                    rslt = curObj.DeleteRecordByLowerId("AuthorizedHoursItem",
-                                                        aConnection, aTrans,
-                                                        aDbName, aUserID, aPassword);
-                    if (rslt == TriResult.FAIL)
-                    {
-                        curObj.Logit(LogLevel.Error, "", "item.DeleteRecordByLowerId: Failed to delete:");
-                        return (TriResult.FAIL);
-                    }
+                    logger.Error("DeleteRecordByWhere: Failed to delete the sub table rows");
+                    return (TriResult.FAIL);
                 }
 
                 // Now delete this table

@@ -1029,14 +1029,12 @@ namespace ChildCare
                 string command3;
                 string command;
 
-                foreach (ChildHoursItem item in mTheList)
+                // the items of the rows that the where clause matches
+                result = RunSqlNonQuery ( "DELETE FROM ChildHoursItem WHERE UpperID IN (SELECT LowerID FROM " + aTableName + " WHERE " + aWhereClause + ");", aConnection, aTrans, aDbName, aUserID, aPassword );
+                if (result == TriResult.FAIL)
                 {
-                    result = item.DeleteRecordByLowerId ( "ChildHoursItem", aConnection, aTrans, aDbName, aUserID, aPassword );
-                    if (result == TriResult.FAIL)
-                    {
-                        item.Logit (NLog.LogLevel.Error, "", "item.DeleteRecordByLowerId: Failed to delete:");
-                        return TriResult.FAIL;
-                    }
+                    logger.Error ("DeleteRecordByWhere: Failed to delete the items");
+                    return TriResult.FAIL;
                 }
 
                 command1 = "DELETE FROM " + aTableName + " WHERE ";

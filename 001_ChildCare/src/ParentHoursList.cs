@@ -741,12 +741,11 @@ namespace ChildCare {
     public TriResult DeleteRecordByWhere(string aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aDbName, string aUserID, string aPassword, string aWhereClause) {
       try {
         TriResult result;
-        foreach (ParentHoursItem item in this.mTheList) {
-          result = item.DeleteRecordByLowerId("ParentHoursItem", aConnection, aTrans, aDbName, aUserID, aPassword);
-          if (result == TriResult.FAIL) {
-            item.Logit(LogLevel.Error, "", "item.DeleteRecordByLowerId: Failed to delete:");
-            return TriResult.FAIL;
-          }
+        // The items of the rows that the where clause matches
+        result = RunSqlNonQuery("DELETE FROM ParentHoursItem WHERE UpperID IN (SELECT LowerID FROM " + aTableName + " WHERE " + aWhereClause + ");", aConnection, aTrans, aDbName, aUserID, aPassword);
+        if (result == TriResult.FAIL) {
+          logger.Error("DeleteRecordByWhere: Failed to delete the items");
+          return TriResult.FAIL;
         }
 
         string start = "DELETE FROM " + aTableName + " WHERE ";
