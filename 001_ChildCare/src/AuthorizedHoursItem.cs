@@ -220,9 +220,8 @@ namespace ChildCare
 		{
 			try
 			{
-				StreamWriter strm = new StreamWriter(fileName);
-				strm.Write(ToXML());
-				strm.Close();
+				using (StreamWriter strm = new StreamWriter(fileName))
+					strm.Write(ToXML());
 			}
 			catch (Exception ex){	
 				logger.Info("WriteFile: Got exception '" + ex + "'");
@@ -235,9 +234,9 @@ namespace ChildCare
 		{
 			try
 			{
-				StreamReader reader = new StreamReader(fileName);
-				string contents = reader.ReadToEnd();
-				reader.Close();
+				string contents;
+				using (StreamReader reader = new StreamReader(fileName))
+					contents = reader.ReadToEnd();
 
 				AuthorizedHoursItem item = FromXML(contents);
 				Set(item);

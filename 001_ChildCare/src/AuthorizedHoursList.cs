@@ -584,9 +584,8 @@ namespace ChildCare
         {
             try
             {
-                StreamWriter sw = new StreamWriter(fileName);
-                sw.Write(this.ToXML());
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(fileName))
+                    sw.Write(this.ToXML());
             }
             catch (Exception ex)
             {
@@ -601,9 +600,9 @@ namespace ChildCare
         {
             try
             {
-                StreamReader sr = new StreamReader(fileName);
-                String xmlString = sr.ReadToEnd();
-                sr.Close();
+                String xmlString;
+                using (StreamReader sr = new StreamReader(fileName))
+                    xmlString = sr.ReadToEnd();
 
                 AuthorizedHoursList tempObj = this.FromXML(xmlString);
 

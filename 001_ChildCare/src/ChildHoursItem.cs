@@ -233,9 +233,8 @@ namespace ChildCare
         {
             try
             {
-                StreamWriter outFile = new StreamWriter(fileName);
-                outFile.Write(ToXML());
-                outFile.Close();
+                using (StreamWriter outFile = new StreamWriter(fileName))
+                    outFile.Write(ToXML());
             }
             catch (Exception ex)
             {
@@ -251,9 +250,9 @@ namespace ChildCare
 
             try
             {
-                StreamReader inFile = new StreamReader(fileName);
-                String buff = inFile.ReadToEnd();
-                inFile.Close();
+                String buff;
+                using (StreamReader inFile = new StreamReader(fileName))
+                    buff = inFile.ReadToEnd();
 
                 ChildHoursItem tempItem = FromXML(buff);
                 Set(tempItem);

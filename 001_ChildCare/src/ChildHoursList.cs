@@ -455,9 +455,8 @@ namespace ChildCare
         {
             try
             {
-                StreamWriter fs = new StreamWriter ( fileName );
-                fs.Write ( ToXML() );
-                fs.Close ();
+                using ( StreamWriter fs = new StreamWriter ( fileName ) )
+                    fs.Write ( ToXML() );
             }
             catch (Exception ex)
             {
@@ -471,9 +470,9 @@ namespace ChildCare
         {
             try
             {
-        		StreamReader reader = new StreamReader ( fileName );
-                String xmlString = reader.ReadToEnd ();
-                reader.Close ();
+                String xmlString;
+                using ( StreamReader reader = new StreamReader ( fileName ) )
+                    xmlString = reader.ReadToEnd ();
                 ChildHoursList newObj = FromXML (xmlString);
                 Set (newObj);
             }

@@ -205,9 +205,8 @@ namespace ChildCare
     public Boolean WriteFile(String fileName)
     {
       try {
-	      StreamWriter sw = new StreamWriter(fileName);
-        sw.Write(this.ToXML());
-	      sw.Close();
+        using (StreamWriter sw = new StreamWriter(fileName))
+          sw.Write(this.ToXML());
       } catch (Exception e) {
         logger.Info("WriteFile: Got exception '" + e + "'");
         return false;
@@ -218,9 +217,9 @@ namespace ChildCare
     public Boolean ReadFile(String fileName)
     {
       try {
-	      StreamReader sr = new StreamReader(fileName);
-	      String xml = sr.ReadToEnd();
-        sr.Close();
+        String xml;
+        using (StreamReader sr = new StreamReader(fileName))
+          xml = sr.ReadToEnd();
         ParentHoursItem newRecode = FromXML(xml);
         this.Set(newRecode);
       } catch (Exception e) {

@@ -311,9 +311,8 @@ namespace ChildCare {
 
     public bool WriteFile(string fileName) {
       try {
-        StreamWriter sw = new StreamWriter(fileName);
-        sw.Write(this.ToXML());
-        sw.Close();
+        using (StreamWriter sw = new StreamWriter(fileName))
+          sw.Write(this.ToXML());
       } catch (Exception e) {
         logger.Info("WriteFile: Got exception '" + e + "'");
         return false;
@@ -323,9 +322,9 @@ namespace ChildCare {
 
     public bool ReadFile(string fileName) {
       try {
-        StreamReader sr = new StreamReader(fileName);
-        string xml = sr.ReadToEnd();
-        sr.Close();
+        string xml;
+        using (StreamReader sr = new StreamReader(fileName))
+          xml = sr.ReadToEnd();
         ParentHoursList item = this.FromXML(xml);
         this.Set(item);
       } catch (Exception e) {
