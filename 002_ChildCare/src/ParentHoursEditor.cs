@@ -246,6 +246,10 @@ namespace ChildCare
                 }
                 return IdLibrary.TriResult.FAIL;
             }
+            finally
+            {
+                if (conn != null) conn.Close();
+            }
         }
 
         private bool DoSqlOperation(TransType aType, string aArg1, SqlConnection aConnection, SqlTransaction aTransaction, out string aMessage)
