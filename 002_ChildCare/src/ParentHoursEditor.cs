@@ -152,6 +152,11 @@ namespace ChildCare
         {
             try
             {
+                if (RecIdBox.Text.StartsWith("Assigned"))
+                {
+                    UpdateStatus("No record to modify", true);
+                    return;
+                }
                 LoadItemFromDisplayFields();
                 OpenTransClose(TransType.MODIFY, "", true);
                 SetRecordDisplayFieldsToItem();

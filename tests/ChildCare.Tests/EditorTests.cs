@@ -107,6 +107,10 @@ namespace ChildCare.Tests
         public void Modify_StoresTheChangedFields()
         {
             FreshTable();
+            Click("ClearButton");
+            Type("VendorBox", "Not Stored");
+            Assert.Equal("No record to modify", Click("ModifyButton"));
+
             string id = Add("Old Name", "CL-3");
             Type("VendorBox", "New Name");
             Type("RateBox", "31");
