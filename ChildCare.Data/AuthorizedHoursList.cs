@@ -67,14 +67,14 @@ namespace ChildCare
                 // Necesary because DataGridView tries to get the row after the last row.
                 if ((index < 0) || (index >= mTheList.Count)) return null;
 
-                return ((AuthorizedHoursItem)mTheList[index]);
+                return (mTheList[index]);
             }
             set
             {
                 // Necesary because DataGridView tries to get the row after the last row.
                 if ((index < 0) || (index >= mTheList.Count)) return;
 
-                this.mTheList[index] = (AuthorizedHoursItem)value;
+                this.mTheList[index] = value;
             }
         }
 

@@ -84,7 +84,7 @@ namespace ChildCare {
     }
 
     public int GetCount() {
-      return (int)mTheList.Count;
+      return mTheList.Count;
     }
 
     public ParentHoursItem GetItem(int idx) {
@@ -107,7 +107,7 @@ namespace ChildCare {
 
     public int FindUpperID(string aValue) {
       for (int ii = 0; ii < mTheList.Count; ii++) {
-        ParentHoursItem item = (ParentHoursItem)mTheList[ii];
+        ParentHoursItem item = mTheList[ii];
         if (item.UpperIDValue == aValue)
           return ii;
       }
@@ -123,7 +123,7 @@ namespace ChildCare {
 
     public int FindLowerID(string aValue) {
       for (int ii = 0; ii < mTheList.Count; ii++) {
-        ParentHoursItem item = (ParentHoursItem)mTheList[ii];
+        ParentHoursItem item = mTheList[ii];
         if (item.LowerIDValue == aValue)
           return ii;
       }
@@ -139,7 +139,7 @@ namespace ChildCare {
 
     public int FindVendor(string aValue) {
       for (int ii = 0; ii < mTheList.Count; ii++) {
-        ParentHoursItem item = (ParentHoursItem)mTheList[ii];
+        ParentHoursItem item = mTheList[ii];
         if (item.VendorValue == aValue)
           return ii;
       }
@@ -155,7 +155,7 @@ namespace ChildCare {
 
     public int FindClaimID(string aValue) {
       for (int ii = 0; ii < mTheList.Count; ii++) {
-        ParentHoursItem item = (ParentHoursItem)mTheList[ii];
+        ParentHoursItem item = mTheList[ii];
         if (item.ClaimIDValue == aValue)
           return ii;
       }
@@ -171,7 +171,7 @@ namespace ChildCare {
 
     public int FindWeekEndSaturday(string aValue) {
       for (int ii = 0; ii < mTheList.Count; ii++) {
-        ParentHoursItem item = (ParentHoursItem)mTheList[ii];
+        ParentHoursItem item = mTheList[ii];
         if (item.WeekEndSaturdayValue == aValue)
           return ii;
       }
@@ -187,7 +187,7 @@ namespace ChildCare {
 
     public int FindRate(int aValue) {
       for (int ii = 0; ii < mTheList.Count; ii++) {
-        ParentHoursItem item = (ParentHoursItem)mTheList[ii];
+        ParentHoursItem item = mTheList[ii];
         if (item.RateValue == aValue)
           return ii;
       }
