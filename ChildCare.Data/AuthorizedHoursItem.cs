@@ -390,8 +390,8 @@ namespace ChildCare
 		public static IdLibrary.TriResult CreateTable(string aTableName)
 		{
 			return(CreateTable(aTableName,null,null,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				IdLibrary.DEFT_USERPASSWORD));
 		}
 
@@ -403,8 +403,8 @@ namespace ChildCare
 				return(IdLibrary.TriResult.FAIL);
 			}
 			return(CreateTable(aTableName,aConnection,null,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				"CHANGE_ME_PASSWORD"));
 		}
 
@@ -421,8 +421,8 @@ namespace ChildCare
 				return(IdLibrary.TriResult.FAIL);
 			}
 			return(CreateTable(aTableName,aConnection,aTrans,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				"CHANGE_ME_PASSWORD"));
 		}
 
@@ -460,8 +460,8 @@ namespace ChildCare
 		public static IdLibrary.TriResult DropTable(string aTableName)
 		{
 			return(DropTable(aTableName,null,null,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				IdLibrary.DEFT_USERPASSWORD));
 		}
 
@@ -473,8 +473,8 @@ namespace ChildCare
 				return(IdLibrary.TriResult.FAIL);
 			}
 			return(DropTable(aTableName,aConnection,null,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				"CHANGE_ME_PASSWORD"));
 		}
 
@@ -491,8 +491,8 @@ namespace ChildCare
 				return(IdLibrary.TriResult.FAIL);
 			}
 			return(DropTable(aTableName,aConnection,aTrans,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				"CHANGE_ME_PASSWORD"));
 		}
 
@@ -537,8 +537,8 @@ namespace ChildCare
 		public IdLibrary.TriResult InsertRecord(string aTableName)
 		{
 			return(InsertRecord(aTableName,null,null,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				IdLibrary.DEFT_USERPASSWORD));
 		}
 
@@ -550,8 +550,8 @@ namespace ChildCare
 				return(IdLibrary.TriResult.FAIL);
 			}
 			return(InsertRecord(aTableName,aConnection,null,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				"CHANGE_ME_PASSWORD"));
 		}
 
@@ -568,8 +568,8 @@ namespace ChildCare
 				return(IdLibrary.TriResult.FAIL);
 			}
 			return(InsertRecord(aTableName,aConnection,aTrans,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				"CHANGE_ME_PASSWORD"));
 		}
 
@@ -611,8 +611,8 @@ namespace ChildCare
 		public IdLibrary.TriResult UpdateRecordByLowerId(string aTableName)
 		{
 			return(UpdateRecordByLowerId(aTableName,null,null,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				IdLibrary.DEFT_USERPASSWORD));
 		}
 
@@ -624,8 +624,8 @@ namespace ChildCare
 				return(IdLibrary.TriResult.FAIL);
 			}
 			return(UpdateRecordByLowerId(aTableName,aConnection,null,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				"CHANGE_ME_PASSWORD"));
 		}
 
@@ -642,8 +642,8 @@ namespace ChildCare
 				return(IdLibrary.TriResult.FAIL);
 			}
 			return(UpdateRecordByLowerId(aTableName,aConnection,aTrans,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				"CHANGE_ME_PASSWORD"));
 		}
 
@@ -685,8 +685,8 @@ namespace ChildCare
 		public IdLibrary.TriResult DeleteRecordByWhere(string aTableName, string aWhereClause)
 		{
 			return(DeleteRecordByWhere(aTableName,null,null,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				IdLibrary.DEFT_USERPASSWORD,
 				aWhereClause));
 		}
@@ -699,8 +699,8 @@ namespace ChildCare
 				return(IdLibrary.TriResult.FAIL);
 			}
 			return(DeleteRecordByWhere(aTableName,aConnection,null,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				"CHANGE_ME_PASSWORD",
 				aWhereClause));
 		}
@@ -718,8 +718,8 @@ namespace ChildCare
 				return(IdLibrary.TriResult.FAIL);
 			}
 			return(DeleteRecordByWhere(aTableName,aConnection,aTrans,
-				"OfficeDemo",
-				"OfficeDemoUser",
+				IdLibrary.DEFT_DBNAME,
+				IdLibrary.DEFT_USERID,
 				"CHANGE_ME_PASSWORD",
 				aWhereClause));
 		}

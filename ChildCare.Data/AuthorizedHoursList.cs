@@ -22,8 +22,8 @@ namespace ChildCare
         public static string CLASS_NAME = typeof(AuthorizedHoursList).ToString();
         private static Logger logger = LogManager.GetCurrentClassLogger();
 
-        private const string DB_NAME = "OfficeDemo";
-        private const string DB_USER_ID = "OfficeDemoUser";
+        private const string DB_NAME = IdLibrary.DEFT_DBNAME;
+        private const string DB_USER_ID = IdLibrary.DEFT_USERID;
         private static readonly string DB_PASSWORD = IdLibrary.DEFT_USERPASSWORD;
 
         private string mUpperID;

@@ -414,7 +414,7 @@ namespace ChildCare
         // Handy utility to create a table of this type
         public static TriResult CreateTable(string aTableName)
         {
-            return CreateTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
+            return CreateTable(aTableName, null, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, IdLibrary.DEFT_USERPASSWORD);
         }
 
         // Handy utility to create a table of this type
@@ -425,7 +425,7 @@ namespace ChildCare
                 logger.Error("CreateTable: Null connection not allowed");
                 return TriResult.FAIL;
             }
-            return CreateTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return CreateTable(aTableName, aConnection, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "YOUR_DB_PASSWORD");
         }
 
         // Handy utility to create a table of this type
@@ -441,7 +441,7 @@ namespace ChildCare
                 logger.Error("CreateTable: Null transaction not allowed");
                 return TriResult.FAIL;
             }
-            return CreateTable(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return CreateTable(aTableName, aConnection, aTrans, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "YOUR_DB_PASSWORD");
         }
 
         // Handy utility to create a table of this type
@@ -484,7 +484,7 @@ namespace ChildCare
         // Handy utility to drop a table of this type
         public static TriResult DropTable(string aTableName)
         {
-            return DropTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
+            return DropTable(aTableName, null, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, IdLibrary.DEFT_USERPASSWORD);
         }
 
         // Handy utility to drop a table of this type
@@ -495,7 +495,7 @@ namespace ChildCare
                 logger.Error("CreateTable: Null connection not allowed");
                 return TriResult.FAIL;
             }
-            return DropTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return DropTable(aTableName, aConnection, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "YOUR_DB_PASSWORD");
         }
 
         // Handy utility to drop a table of this type
@@ -511,7 +511,7 @@ namespace ChildCare
                 logger.Error("DropTable: Null transaction not allowed");
                 return TriResult.FAIL;
             }
-            return DropTable(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return DropTable(aTableName, aConnection, aTrans, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "YOUR_DB_PASSWORD");
         }
 
         // Handy utility to drop a table of this type
@@ -548,7 +548,7 @@ namespace ChildCare
         // Handy utility to insert a record based on this class' data values
         public TriResult InsertRecord(string aTableName)
         {
-            return InsertRecord(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
+            return InsertRecord(aTableName, null, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, IdLibrary.DEFT_USERPASSWORD);
         }
 
         // Handy utility to insert a record based on this class' data values
@@ -559,7 +559,7 @@ namespace ChildCare
                 logger.Error("InsertRecord: Null connection not allowed");
                 return TriResult.FAIL;
             }
-            return InsertRecord(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return InsertRecord(aTableName, aConnection, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "YOUR_DB_PASSWORD");
         }
 
         // Handy utility to insert a record based on this class' data values with transaction added
@@ -575,7 +575,7 @@ namespace ChildCare
                 logger.Error("InsertRecord: Null transaction not allowed");
                 return TriResult.FAIL;
             }
-            return InsertRecord(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return InsertRecord(aTableName, aConnection, aTrans, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "YOUR_DB_PASSWORD");
         }
 
         // Handy utility to insert a record based on this class' data values
@@ -624,7 +624,7 @@ namespace ChildCare
         // Handy utility to update a record based on this class' data values
         public TriResult UpdateRecordByLowerId(string aTableName)
         {
-            return UpdateRecordByLowerId(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
+            return UpdateRecordByLowerId(aTableName, null, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, IdLibrary.DEFT_USERPASSWORD);
         }
 
         // Handy utility to update a record based on this class' data values
@@ -635,7 +635,7 @@ namespace ChildCare
                 logger.Error("UpdateRecordByLowerId: Null connection not allowed");
                 return TriResult.FAIL;
             }
-            return UpdateRecordByLowerId(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return UpdateRecordByLowerId(aTableName, aConnection, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "YOUR_DB_PASSWORD");
         }
 
         // Handy utility to update a record based on this class' data values with transaction added
@@ -651,7 +651,7 @@ namespace ChildCare
                 logger.Error("UpdateRecordByLowerId: Null transaction not allowed");
                 return TriResult.FAIL;
             }
-            return UpdateRecordByLowerId(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD");
+            return UpdateRecordByLowerId(aTableName, aConnection, aTrans, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "YOUR_DB_PASSWORD");
         }
 
         // Handy utility to update a record based on this class' data values
@@ -700,7 +700,7 @@ namespace ChildCare
         // Handy utility to delete all records of this type in a table by where clause
         public TriResult DeleteRecordByWhere(string aTableName, string aWhereClause)
         {
-            return DeleteRecordByWhere(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD, aWhereClause);
+            return DeleteRecordByWhere(aTableName, null, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, IdLibrary.DEFT_USERPASSWORD, aWhereClause);
         }
 
         // Handy utility to delete all records of this type in a table by where clause
@@ -711,7 +711,7 @@ namespace ChildCare
                 logger.Error("DeleteRecordByWhere: Null connection not allowed");
                 return TriResult.FAIL;
             }
-            return DeleteRecordByWhere(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD", aWhereClause);
+            return DeleteRecordByWhere(aTableName, aConnection, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "YOUR_DB_PASSWORD", aWhereClause);
         }
 
         // Handy utility to delete all records of this type in a table by where clause with transaction added
@@ -727,7 +727,7 @@ namespace ChildCare
                 logger.Error("DeleteRecordByWhere: Null transaction not allowed");
                 return TriResult.FAIL;
             }
-            return DeleteRecordByWhere(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD", aWhereClause);
+            return DeleteRecordByWhere(aTableName, aConnection, aTrans, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "YOUR_DB_PASSWORD", aWhereClause);
         }
 
         // Handy utility to delete all records of this type in a table by where clause

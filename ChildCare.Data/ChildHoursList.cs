@@ -663,7 +663,7 @@ namespace ChildCare
 
         public static TriResult CreateTable ( String aTableName )
         {
-            return CreateTable ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD );
+            return CreateTable ( aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD );
         }
 
         public static TriResult CreateTable ( String aTableName, SqlConnection aConnection )
@@ -673,7 +673,7 @@ namespace ChildCare
                 logger.Error ("CreateTable: Null connection not allowed");
                 return TriResult.FAIL;
             }
-            return CreateTable ( aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return CreateTable ( aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD" );
         }
 
         public static TriResult CreateTable ( String aTableName, SqlConnection aConnection, SqlTransaction aTrans )
@@ -688,7 +688,7 @@ namespace ChildCare
                 logger.Error ("CreateTable: Null transaction not allowed");
                 return TriResult.FAIL;
             }
-            return CreateTable ( aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return CreateTable ( aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD" );
         }
 
         public static TriResult CreateTable ( String aTableName, String aDbName, String aUserID, String aPassword )
@@ -725,7 +725,7 @@ namespace ChildCare
 
         public static TriResult DropTable ( String aTableName )
         {
-            return DropTable ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD );
+            return DropTable ( aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD );
         }
 
         public static TriResult DropTable ( String aTableName, SqlConnection aConnection )
@@ -735,7 +735,7 @@ namespace ChildCare
                 logger.Error ("DropTable: Null connection not allowed");
                 return TriResult.FAIL;
             }
-            return DropTable ( aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return DropTable ( aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD" );
         }
 
         public static TriResult DropTable ( String aTableName, SqlConnection aConnection, SqlTransaction aTrans )
@@ -750,7 +750,7 @@ namespace ChildCare
                 logger.Error ("DropTable: Null transaction not allowed");
                 return TriResult.FAIL;
             }
-            return DropTable ( aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return DropTable ( aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD" );
         }
 
         public static TriResult DropTable ( String aTableName, String aDbName, String aUserID, String aPassword )
@@ -794,7 +794,7 @@ namespace ChildCare
 
         public TriResult InsertRecord ( string aTableName )
         {
-            return InsertRecord ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD );
+            return InsertRecord ( aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD );
         }
 
         public TriResult InsertRecord ( string aTableName, SqlConnection aConnection )
@@ -804,7 +804,7 @@ namespace ChildCare
                 logger.Error ("InsertRecord: Null connection not allowed");
                 return TriResult.FAIL;
             }
-            return InsertRecord ( aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return InsertRecord ( aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD" );
         }
 
         public TriResult InsertRecord ( string aTableName, SqlConnection aConnection, SqlTransaction aTrans )
@@ -819,7 +819,7 @@ namespace ChildCare
                 logger.Error ("InsertRecord: Null transaction not allowed");
                 return TriResult.FAIL;
             }
-            return InsertRecord ( aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return InsertRecord ( aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD" );
         }
 
         public TriResult InsertRecord ( string aTableName, string aDbName, string aUserID, string aPassword )
@@ -868,7 +868,7 @@ namespace ChildCare
 
         public TriResult UpdateRecordByLowerId ( string aTableName )
         {
-            return UpdateRecordByLowerId ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD );
+            return UpdateRecordByLowerId ( aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD );
         }
 
         public TriResult UpdateRecordByLowerId ( string aTableName, SqlConnection aConnection )
@@ -878,7 +878,7 @@ namespace ChildCare
                 logger.Error ("UpdateRecord: Null connection not allowed");
                 return TriResult.FAIL;
             }
-            return UpdateRecordByLowerId ( aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return UpdateRecordByLowerId ( aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD" );
         }
 
         public TriResult UpdateRecordByLowerId ( string aTableName, SqlConnection aConnection, SqlTransaction aTrans )
@@ -893,7 +893,7 @@ namespace ChildCare
                 logger.Error ("UpdateRecordByLowerId: Null transaction not allowed");
                 return TriResult.FAIL;
             }
-            return UpdateRecordByLowerId ( aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD" );
+            return UpdateRecordByLowerId ( aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD" );
         }
 
         public TriResult UpdateRecordByLowerId ( string aTableName, string aDbName, string aUserID, string aPassword )
@@ -944,7 +944,7 @@ namespace ChildCare
 
         public TriResult DeleteRecordByLowerId ( string aTableName )
         {
-            return DeleteRecordByWhere ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, "LowerID = '"+SqlQuote(mLowerID)+"'" );
+            return DeleteRecordByWhere ( aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD, "LowerID = '"+SqlQuote(mLowerID)+"'" );
         }
 
         public TriResult DeleteRecordByLowerId ( string aTableName, SqlConnection aConnection )
@@ -954,7 +954,7 @@ namespace ChildCare
                 logger.Error ("DeleteRecordByLowerId: Null connection not allowed");
                 return TriResult.FAIL;
             }
-            return DeleteRecordByWhere ( aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD", "LowerID = '"+SqlQuote(mLowerID)+"'" );
+            return DeleteRecordByWhere ( aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD", "LowerID = '"+SqlQuote(mLowerID)+"'" );
         }
 
         public TriResult DeleteRecordByLowerId ( string aTableName, SqlConnection aConnection, SqlTransaction aTrans )
@@ -969,7 +969,7 @@ namespace ChildCare
                 logger.Error ("DeleteRecordByLowerId: Null transaction not allowed");
                 return TriResult.FAIL;
             }
-            return DeleteRecordByWhere ( aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD", "LowerID = '"+SqlQuote(mLowerID)+"'" );
+            return DeleteRecordByWhere ( aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD", "LowerID = '"+SqlQuote(mLowerID)+"'" );
         }
 
         public TriResult DeleteRecordByLowerId ( string aTableName, string aDbName, string aUserID, string aPassword )
@@ -984,7 +984,7 @@ namespace ChildCare
 
         public TriResult DeleteRecordByWhere ( string aTableName, string aWhereClause )
         {
-            return DeleteRecordByWhere ( aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, aWhereClause );
+            return DeleteRecordByWhere ( aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD, aWhereClause );
         }
 
         public TriResult DeleteRecordByWhere ( string aTableName, SqlConnection aConnection, string aWhereClause )
@@ -994,7 +994,7 @@ namespace ChildCare
                 logger.Error ("DeleteRecord: Null connection not allowed");
                 return TriResult.FAIL;
             }
-            return DeleteRecordByWhere ( aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD", aWhereClause );
+            return DeleteRecordByWhere ( aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD", aWhereClause );
         }
 
         public TriResult DeleteRecordByWhere ( string aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aWhereClause )
@@ -1009,7 +1009,7 @@ namespace ChildCare
                 logger.Error ("DeleteRecord: Null transaction not allowed");
                 return TriResult.FAIL;
             }
-            return DeleteRecordByWhere ( aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "YOUR_DB_PASSWORD", aWhereClause );
+            return DeleteRecordByWhere ( aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, "YOUR_DB_PASSWORD", aWhereClause );
         }
 
         public TriResult DeleteRecordByWhere ( string aTableName, string aDbName, string aUserID, string aPassword, string aWhereClause )

@@ -327,7 +327,7 @@ namespace ChildCare
 
     public static TriResult CreateTable(String aTableName)
     {
-      return CreateTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
+      return CreateTable(aTableName, null, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, IdLibrary.DEFT_USERPASSWORD);
     }
     public static TriResult CreateTable(String aTableName, SqlConnection aConnection)
     {
@@ -336,7 +336,7 @@ namespace ChildCare
         logger.Error("CreateTable: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return CreateTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return CreateTable(aTableName, aConnection, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "<password>");
     }
     public static TriResult CreateTable(String aTableName, SqlConnection aConnection, SqlTransaction aTrans)
     {
@@ -350,7 +350,7 @@ namespace ChildCare
         logger.Error("CreateTable: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return CreateTable(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return CreateTable(aTableName, aConnection, aTrans, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "<password>");
     }
 
     public static TriResult CreateTable(String aTableName, String aDbName, String aUserID, String aPassword)
@@ -381,7 +381,7 @@ namespace ChildCare
 
     public static TriResult DropTable(String aTableName)
     {
-      return DropTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
+      return DropTable(aTableName, null, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, IdLibrary.DEFT_USERPASSWORD);
     }
     public static TriResult DropTable(String aTableName, SqlConnection aConnection)
     {
@@ -390,7 +390,7 @@ namespace ChildCare
         logger.Error("DropTable: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return DropTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return DropTable(aTableName, aConnection, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "<password>");
     }
     public static TriResult DropTable(String aTableName, SqlConnection aConnection, SqlTransaction aTrans)
     {
@@ -404,7 +404,7 @@ namespace ChildCare
         logger.Error("DropTable: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return DropTable(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return DropTable(aTableName, aConnection, aTrans, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "<password>");
     }
 
     public static TriResult DropTable(String aTableName, String aDbName, String aUserID, String aPassword)
@@ -432,7 +432,7 @@ namespace ChildCare
 
     public TriResult InsertRecord(String aTableName)
     {
-      return InsertRecord(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
+      return InsertRecord(aTableName, null, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, IdLibrary.DEFT_USERPASSWORD);
     }
     public TriResult InsertRecord(String aTableName, SqlConnection aConnection)
     {
@@ -441,7 +441,7 @@ namespace ChildCare
         logger.Error("InsertRecord: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return InsertRecord(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return InsertRecord(aTableName, aConnection, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "<password>");
     }
     public TriResult InsertRecord(String aTableName, SqlConnection aConnection, SqlTransaction aTrans)
     {
@@ -455,7 +455,7 @@ namespace ChildCare
         logger.Error("InsertRecord: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return InsertRecord(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return InsertRecord(aTableName, aConnection, aTrans, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "<password>");
     }
 
     public TriResult InsertRecord(String aTableName, String aDbName, String aUserID, String aPassword)
@@ -492,7 +492,7 @@ namespace ChildCare
 
     public TriResult UpdateRecordByLowerId(String aTableName)
     {
-      return UpdateRecordByLowerId(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
+      return UpdateRecordByLowerId(aTableName, null, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, IdLibrary.DEFT_USERPASSWORD);
     }
     public TriResult UpdateRecordByLowerId(String aTableName, SqlConnection aConnection)
     {
@@ -501,7 +501,7 @@ namespace ChildCare
         logger.Error("UpdateRecordByLowerId: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return UpdateRecordByLowerId(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return UpdateRecordByLowerId(aTableName, aConnection, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "<password>");
     }
     public TriResult UpdateRecordByLowerId(String aTableName, SqlConnection aConnection, SqlTransaction aTrans)
     {
@@ -515,7 +515,7 @@ namespace ChildCare
         logger.Error("UpdateRecordByLowerId: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return UpdateRecordByLowerId(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "<password>");
+      return UpdateRecordByLowerId(aTableName, aConnection, aTrans, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "<password>");
     }
 
     public TriResult UpdateRecordByLowerId(String aTableName, String aDbName, String aUserID, String aPassword)
@@ -555,7 +555,7 @@ namespace ChildCare
 
     public TriResult DeleteRecordByWhere(String aTableName, String aWhereClause)
     {
-      return DeleteRecordByWhere(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD, aWhereClause);
+      return DeleteRecordByWhere(aTableName, null, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, IdLibrary.DEFT_USERPASSWORD, aWhereClause);
     }
     public TriResult DeleteRecordByWhere(String aTableName, SqlConnection aConnection, String aWhereClause)
     {
@@ -564,7 +564,7 @@ namespace ChildCare
         logger.Error("DeleteRecordByWhere: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return DeleteRecordByWhere(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "<password>", aWhereClause);
+      return DeleteRecordByWhere(aTableName, aConnection, null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "<password>", aWhereClause);
     }
     public TriResult DeleteRecordByWhere(String aTableName, SqlConnection aConnection, SqlTransaction aTrans, String aWhereClause)
     {
@@ -578,7 +578,7 @@ namespace ChildCare
         logger.Error("DeleteRecordByWhere: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return DeleteRecordByWhere(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", "<password>", aWhereClause);
+      return DeleteRecordByWhere(aTableName, aConnection, aTrans, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, "<password>", aWhereClause);
     }
 
     public TriResult DeleteRecordByWhere(String aTableName, String aDbName, String aUserID, String aPassword, String aWhereClause)

@@ -469,7 +469,7 @@ namespace ChildCare {
     }
 
     static public TriResult CreateTable(string aTableName) {
-      return CreateTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return CreateTable(aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     static public TriResult CreateTable(string aTableName, SqlConnection aConnection) {
@@ -477,7 +477,7 @@ namespace ChildCare {
         logger.Error("CreateTable: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return CreateTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return CreateTable(aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     static public TriResult CreateTable(string aTableName, SqlConnection aConnection, SqlTransaction aTrans) {
@@ -489,7 +489,7 @@ namespace ChildCare {
         logger.Error("CreateTable: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return CreateTable(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return CreateTable(aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     static public TriResult CreateTable(string aTableName, string aDbName, string aUserID, string aPassword) {
@@ -518,7 +518,7 @@ namespace ChildCare {
     }
 
     static public TriResult DropTable(string aTableName) {
-      return DropTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return DropTable(aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     static public TriResult DropTable(string aTableName, SqlConnection aConnection) {
@@ -526,7 +526,7 @@ namespace ChildCare {
         logger.Error("DropTable: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return DropTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return DropTable(aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     static public TriResult DropTable(string aTableName, SqlConnection aConnection, SqlTransaction aTrans) {
@@ -538,7 +538,7 @@ namespace ChildCare {
         logger.Error("DropTable: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return DropTable(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return DropTable(aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     static public TriResult DropTable(string aTableName, string aDbName, string aUserID, string aPassword) {
@@ -562,7 +562,7 @@ namespace ChildCare {
     }
 
     public TriResult InsertRecord(string aTableName) {
-      return this.InsertRecord(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return this.InsertRecord(aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     public TriResult InsertRecord(string aTableName, SqlConnection aConnection) {
@@ -570,7 +570,7 @@ namespace ChildCare {
         logger.Error("InsertRecord: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return this.InsertRecord(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return this.InsertRecord(aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     public TriResult InsertRecord(string aTableName, SqlConnection aConnection, SqlTransaction aTrans) {
@@ -582,7 +582,7 @@ namespace ChildCare {
         logger.Error("InsertRecord: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return this.InsertRecord(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return this.InsertRecord(aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     public TriResult InsertRecord(string aTableName, string aDbName, string aUserID, string aPassword) {
@@ -620,7 +620,7 @@ namespace ChildCare {
     }
 
     public TriResult UpdateRecordByLowerId(string aTableName) {
-      return this.UpdateRecordByLowerId(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return this.UpdateRecordByLowerId(aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     public TriResult UpdateRecordByLowerId(string aTableName, SqlConnection aConnection) {
@@ -628,7 +628,7 @@ namespace ChildCare {
         logger.Error("UpdateRecord: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return this.UpdateRecordByLowerId(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return this.UpdateRecordByLowerId(aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     public TriResult UpdateRecordByLowerId(string aTableName, SqlConnection aConnection, SqlTransaction aTrans) {
@@ -640,7 +640,7 @@ namespace ChildCare {
         logger.Error("UpdateRecordByLowerId: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return this.UpdateRecordByLowerId(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD);
+      return this.UpdateRecordByLowerId(aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD);
     }
 
     public TriResult UpdateRecordByLowerId(string aTableName, string aDbName, string aUserID, string aPassword) {
@@ -678,7 +678,7 @@ namespace ChildCare {
     }
 
     public TriResult DeleteRecordByLowerId(string aTableName) {
-      return this.DeleteRecordByWhere(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, "LowerID = '" + SqlQuote(mLowerID) + "'");
+      return this.DeleteRecordByWhere(aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD, "LowerID = '" + SqlQuote(mLowerID) + "'");
     }
 
     public TriResult DeleteRecordByLowerId(string aTableName, SqlConnection aConnection) {
@@ -686,7 +686,7 @@ namespace ChildCare {
         logger.Error("DeleteRecordByLowerId: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return this.DeleteRecordByWhere(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, "LowerID = '" + SqlQuote(mLowerID) + "'");
+      return this.DeleteRecordByWhere(aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD, "LowerID = '" + SqlQuote(mLowerID) + "'");
     }
 
     public TriResult DeleteRecordByLowerId(string aTableName, SqlConnection aConnection, SqlTransaction aTrans) {
@@ -698,7 +698,7 @@ namespace ChildCare {
         logger.Error("DeleteRecordByLowerId: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return this.DeleteRecordByWhere(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, "LowerID = '" + SqlQuote(mLowerID) + "'");
+      return this.DeleteRecordByWhere(aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD, "LowerID = '" + SqlQuote(mLowerID) + "'");
     }
 
     public TriResult DeleteRecordByLowerId(string aTableName, string aDbName, string aUserID, string aPassword) {
@@ -710,7 +710,7 @@ namespace ChildCare {
     }
 
     public TriResult DeleteRecordByWhere(string aTableName, string aWhereClause) {
-      return this.DeleteRecordByWhere(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, aWhereClause);
+      return this.DeleteRecordByWhere(aTableName, null, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD, aWhereClause);
     }
 
     public TriResult DeleteRecordByWhere(string aTableName, SqlConnection aConnection, string aWhereClause) {
@@ -718,7 +718,7 @@ namespace ChildCare {
         logger.Error("DeleteRecord: Null connection not allowed");
         return TriResult.FAIL;
       }
-      return this.DeleteRecordByWhere(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, aWhereClause);
+      return this.DeleteRecordByWhere(aTableName, aConnection, null, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD, aWhereClause);
     }
 
     public TriResult DeleteRecordByWhere(string aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aWhereClause) {
@@ -730,7 +730,7 @@ namespace ChildCare {
         logger.Error("DeleteRecord: Null transaction not allowed");
         return TriResult.FAIL;
       }
-      return this.DeleteRecordByWhere(aTableName, aConnection, aTrans, "OfficeDemo", "OfficeDemoUser", DEFT_USERPASSWORD, aWhereClause);
+      return this.DeleteRecordByWhere(aTableName, aConnection, aTrans, DEFT_DBNAME, DEFT_USERID, DEFT_USERPASSWORD, aWhereClause);
     }
 
     public TriResult DeleteRecordByWhere(string aTableName, string aDbName, string aUserID, string aPassword, string aWhereClause) {

@@ -196,7 +196,7 @@ namespace ChildCare
             SqlTransaction trans = null;
             try
             {
-                conn = IdLibrary.OpenDbConnection(null, "OfficeDemo", "OfficeDemoUser", IdLibrary.DEFT_USERPASSWORD);
+                conn = IdLibrary.OpenDbConnection(null, IdLibrary.DEFT_DBNAME, IdLibrary.DEFT_USERID, IdLibrary.DEFT_USERPASSWORD);
                 if (conn == null)
                 {
                     UpdateStatus($"{aType} Error: Failed to open database", true);
