@@ -118,18 +118,12 @@ namespace ChildCare
 
 		public void Logit(NLog.LogLevel aLevel, string aIndent, string aHeader)
 		{
-			string v;
-			v = LogitToString(aLevel, aIndent, aHeader);
-			logger.Log(aLevel, v);
-			return;
+			logger.Log(aLevel, LogitToString(aLevel, aIndent, aHeader));
 		}
 
 		public void LogitL(NLog.LogLevel aLevel, string aIndent, string aHeader)
 		{
-			string v;
-			v = LogitLToString(aLevel, aIndent, aHeader);
-			logger.Log(aLevel, v);
-			return;
+			logger.Log(aLevel, LogitLToString(aLevel, aIndent, aHeader));
 		}
 
 		public string LogitToString(NLog.LogLevel aLevel, string aIndent, string aHeader)
@@ -321,50 +315,24 @@ namespace ChildCare
 		public static AuthorizedHoursItem BuildSample(string aUpperValue, int aValue)
 		{
 			logger.Info("BuildSample: aUpperValue='" + aUpperValue + "'");
-			string v,w,x;
-			int it1, it2, it3, it4, it5;
 			AuthorizedHoursItem rc;
 			string aLowerID = Guid.NewGuid().ToString();
 
 			if(1==aValue)
 			{
-				v = "804294e9-c37b-44bf-bd79-c3b43487891a";
-				w = "70278bef-aac3-4af5-9bcb-a369a5323658";
-				x = "e20254df-ca76-4f84-84ef-8854f71c373b";
-				it1=1;
-				it2=1;
-				it3=1;
-				it4=1;
-				it5=1;
-				rc = new AuthorizedHoursItem(v,w,x,it1,it2,it3,it4,it5);
+				rc = new AuthorizedHoursItem("804294e9-c37b-44bf-bd79-c3b43487891a","70278bef-aac3-4af5-9bcb-a369a5323658","e20254df-ca76-4f84-84ef-8854f71c373b",1,1,1,1,1);
 				rc.UpperIDValue = aUpperValue;
 				rc.LowerIDValue = aLowerID;
 			}
 			else if(2==aValue)
 			{
-				v = "88241ab2-3a9a-4fba-8d43-6d95dcc417af";
-				w = "eb1c3804-0f1a-42d7-a74d-be49b06f5ba6";
-				x = "5c18b0b4-9b9e-431e-956a-c65063d05972";
-				it1=2;
-				it2=2;
-				it3=2;
-				it4=2;
-				it5=2;
-				rc = new AuthorizedHoursItem(v,w,x,it1,it2,it3,it4,it5);
+				rc = new AuthorizedHoursItem("88241ab2-3a9a-4fba-8d43-6d95dcc417af","eb1c3804-0f1a-42d7-a74d-be49b06f5ba6","5c18b0b4-9b9e-431e-956a-c65063d05972",2,2,2,2,2);
 				rc.UpperIDValue = aUpperValue;
 				rc.LowerIDValue = aLowerID;
 			}
 			else if(3==aValue)
 			{
-				v = "610afec1-042a-4e82-aad8-82d58bc8afeb";
-				w = "3c3ab5f6-d1c1-4a13-a3cd-f78183acc85d";
-				x = "46156619-a2fb-4a0a-b3cb-71ce47071cdd";
-				it1=3;
-				it2=3;
-				it3=3;
-				it4=3;
-				it5=3;
-				rc = new AuthorizedHoursItem(v,w,x,it1,it2,it3,it4,it5);
+				rc = new AuthorizedHoursItem("610afec1-042a-4e82-aad8-82d58bc8afeb","3c3ab5f6-d1c1-4a13-a3cd-f78183acc85d","46156619-a2fb-4a0a-b3cb-71ce47071cdd",3,3,3,3,3);
 				rc.UpperIDValue = aUpperValue;
 				rc.LowerIDValue = aLowerID;
 			}
@@ -737,10 +705,7 @@ namespace ChildCare
 			try
 			{
 				IdLibrary.TriResult result;
-				string temp1 = "DELETE FROM " + aTableName + " WHERE ";
-				string temp2 = aWhereClause;
-				string temp3 = ";";
-				string command = temp1 + temp2 + temp3;
+				string command = "DELETE FROM " + aTableName + " WHERE " + aWhereClause + ";";
 
 				result = IdLibrary.RunSqlNonQuery(command,aConnection,aTrans,aDbName,aUserID,aPassword);
 				if(result == IdLibrary.TriResult.FAIL)
@@ -816,8 +781,6 @@ namespace ChildCare
 
 		public IdLibrary.TriResult SqlRead(SqlDataReader myReader)
 		{
-			IdLibrary.TriResult result = IdLibrary.TriResult.SUCCESS;
-			
 			try
 			{
 				bool r;
@@ -836,7 +799,7 @@ namespace ChildCare
 				mThursdayHours = myReader.GetInt32(6);
 				mFridayHours = myReader.GetInt32(7);
 
-				return(result);
+				return(IdLibrary.TriResult.SUCCESS);
 			}
 			catch (Exception ex)
 			{
@@ -888,9 +851,7 @@ namespace ChildCare
 		{
 			try
 			{
-				IdLibrary.TriResult rc = IdLibrary.TriResult.SUCCESS;
-
-				return(rc);
+				return(IdLibrary.TriResult.SUCCESS);
 			}
 			catch (Exception ex)
 			{

@@ -350,53 +350,28 @@ namespace ChildCare
             string ts1 = System.Guid.NewGuid().ToString();
             if (aValue == 1)
             {
-                string fs0 = "0fe64912-addf-4036-8dc9-b9facfab6aa1";
-                string fs1 = "76235e45-58a3-4498-97d6-d61188099940";
-                string fs2 = "b9c05d4e-a47f-478b-9ffc-5db31d971547";
-                int fi3 = 1;
-                int fi4 = 1;
-                int fi5 = 1;
-                int fi6 = 1;
-                int fi7 = 1;
-                ChildHoursItem fi1 = new ChildHoursItem(fs0, fs1, fs2, fi3, fi4, fi5, fi6, fi7);
+                ChildHoursItem fi1 = new ChildHoursItem("0fe64912-addf-4036-8dc9-b9facfab6aa1", "76235e45-58a3-4498-97d6-d61188099940", "b9c05d4e-a47f-478b-9ffc-5db31d971547", 1, 1, 1, 1, 1);
                 fi1.UpperIDValue = aUpperValue;
                 fi1.LowerIDValue = ts1;
                 return fi1;
             }
             else if (aValue == 2)
             {
-                string fs0 = "58d8a3ba-a7c0-4718-88de-fd359d2bed7d";
-                string fs1 = "b754517f-7e1a-4290-b6e8-fd91f247dbd2";
-                string fs2 = "65f6afc8-a4a6-431f-8ef4-9168f5379bb6";
-                int fi3 = 2;
-                int fi4 = 2;
-                int fi5 = 2;
-                int fi6 = 2;
-                int fi7 = 2;
-                ChildHoursItem fi1 = new ChildHoursItem(fs0, fs1, fs2, fi3, fi4, fi5, fi6, fi7);
+                ChildHoursItem fi1 = new ChildHoursItem("58d8a3ba-a7c0-4718-88de-fd359d2bed7d", "b754517f-7e1a-4290-b6e8-fd91f247dbd2", "65f6afc8-a4a6-431f-8ef4-9168f5379bb6", 2, 2, 2, 2, 2);
                 fi1.UpperIDValue = aUpperValue;
                 fi1.LowerIDValue = ts1;
                 return fi1;
             }
             else if (aValue == 3)
             {
-                string fs0 = "6b33074d-4b4f-45ec-b799-4c1a0d2dd63a";
-                string fs1 = "c1ede3e3-4993-4184-bbb3-827293366641";
-                string fs2 = "46495bc3-8616-4f1b-94f1-d770ddf9a2d4";
-                int fi3 = 3;
-                int fi4 = 3;
-                int fi5 = 3;
-                int fi6 = 3;
-                int fi7 = 3;
-                ChildHoursItem fi1 = new ChildHoursItem(fs0, fs1, fs2, fi3, fi4, fi5, fi6, fi7);
+                ChildHoursItem fi1 = new ChildHoursItem("6b33074d-4b4f-45ec-b799-4c1a0d2dd63a", "c1ede3e3-4993-4184-bbb3-827293366641", "46495bc3-8616-4f1b-94f1-d770ddf9a2d4", 3, 3, 3, 3, 3);
                 fi1.UpperIDValue = aUpperValue;
                 fi1.LowerIDValue = ts1;
                 return fi1;
             }
             else
             {
-                ChildHoursItem fi1 = new ChildHoursItem("00000000-0000-0000-0000-000000000000", "00000000-0000-0000-0000-000000000000", "00000000-0000-0000-0000-000000000000", -1, -1, -1, -1, -1);
-                return fi1;
+                return new ChildHoursItem("00000000-0000-0000-0000-000000000000", "00000000-0000-0000-0000-000000000000", "00000000-0000-0000-0000-000000000000", -1, -1, -1, -1, -1);
             }
             //---------------------------------------END EDIT ZONE-----------------------------------------
         }
@@ -743,14 +718,9 @@ namespace ChildCare
             {
                 //--------------------------------------BEGIN EDIT ZONE----------------------------------------
                 TriResult ures;
-                const string fs0 = "DELETE FROM ";
-                string fs1 = aTableName;
-                const string fs2 = " WHERE ";
-                string fs3 = aWhereClause;
-                const string fs4 = ";";
-                string fs5 = fs0 + fs1 + fs2 + fs3 + fs4;
+                String combined = "DELETE FROM " + aTableName + " WHERE " + aWhereClause + ";";
 
-                ures = IdLibrary.RunSqlNonQuery(fs5, aConnection, aTrans, aDbName, aUserID, aPassword);
+                ures = IdLibrary.RunSqlNonQuery(combined, aConnection, aTrans, aDbName, aUserID, aPassword);
                 if (ures == TriResult.FAIL)
                 {
                     logger.Error("DeleteRecordByWhere: RunSqlNonQuery failed");
@@ -770,8 +740,7 @@ namespace ChildCare
         public TriResult DeleteRecordByLowerId(string aTableName)
         {
             //--------------------------------------BEGIN EDIT ZONE----------------------------------------
-            string fs0 = "LowerID = '" + SqlEscape(mLowerID) + "'";
-            return DeleteRecordByWhere(aTableName, fs0);
+            return DeleteRecordByWhere(aTableName, "LowerID = '" + SqlEscape(mLowerID) + "'");
             //---------------------------------------(EDIT ZONE END)-----------------------------------------
         }
 
@@ -779,8 +748,7 @@ namespace ChildCare
         public TriResult DeleteRecordByLowerId(string aTableName, SqlConnection aConnection)
         {
             //--------------------------------------BEGIN EDIT ZONE----------------------------------------
-            string fs0 = "LowerID = '" + SqlEscape(mLowerID) + "'";
-            return DeleteRecordByWhere(aTableName, aConnection, fs0);
+            return DeleteRecordByWhere(aTableName, aConnection, "LowerID = '" + SqlEscape(mLowerID) + "'");
             //---------------------------------------(EDIT ZONE END)-----------------------------------------
         }
 
@@ -788,8 +756,7 @@ namespace ChildCare
         public TriResult DeleteRecordByLowerId(string aTableName, SqlConnection aConnection, SqlTransaction aTrans)
         {
             //--------------------------------------BEGIN EDIT ZONE----------------------------------------
-            string fs0 = "LowerID = '" + SqlEscape(mLowerID) + "'";
-            return DeleteRecordByWhere(aTableName, aConnection, aTrans, fs0);
+            return DeleteRecordByWhere(aTableName, aConnection, aTrans, "LowerID = '" + SqlEscape(mLowerID) + "'");
             //---------------------------------------(EDIT ZONE END)-----------------------------------------
         }
 
@@ -797,8 +764,7 @@ namespace ChildCare
         public TriResult DeleteRecordByLowerId(string aTableName, string aDbName, string aUserID, string aPassword)
         {
             //--------------------------------------BEGIN EDIT ZONE----------------------------------------
-            string fs0 = "LowerID = '" + SqlEscape(mLowerID) + "'";
-            return DeleteRecordByWhere(aTableName, aDbName, aUserID, aPassword, fs0);
+            return DeleteRecordByWhere(aTableName, aDbName, aUserID, aPassword, "LowerID = '" + SqlEscape(mLowerID) + "'");
             //---------------------------------------(EDIT ZONE END)-----------------------------------------
         }
 
@@ -806,8 +772,7 @@ namespace ChildCare
         public TriResult DeleteRecordByLowerId(string aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aDbName, string aUserID, string aPassword)
         {
             //--------------------------------------BEGIN EDIT ZONE----------------------------------------
-            string fs0 = "LowerID = '" + SqlEscape(mLowerID) + "'";
-            return DeleteRecordByWhere(aTableName, aConnection, aTrans, aDbName, aUserID, aPassword, fs0);
+            return DeleteRecordByWhere(aTableName, aConnection, aTrans, aDbName, aUserID, aPassword, "LowerID = '" + SqlEscape(mLowerID) + "'");
             //---------------------------------------(EDIT ZONE END)-----------------------------------------
         }
 
@@ -820,18 +785,11 @@ namespace ChildCare
             try
             {
                 //--------------------------------------BEGIN EDIT ZONE----------------------------------------
-                const string fs0 = "SELECT ";
-                string fs1 = "UpperID, LowerID, RequestID, MondayHours, TuesdayHours, WednesdayHours, ThursdayHours, FridayHours";
-                const string fs2 = " FROM ";
-                string fs3 = aTableName;
-                const string fs4 = " WHERE ";
-                string fs5 = aWhereClause;
-                const string fs6 = ";";
-                string fs7 = fs0 + fs1 + fs2 + fs3 + fs4 + fs5 + fs6;
-                logger.Info("SqlOpen: command=[" + fs7 + "]");
+                String combined = "SELECT UpperID, LowerID, RequestID, MondayHours, TuesdayHours, WednesdayHours, ThursdayHours, FridayHours FROM " + aTableName + " WHERE " + aWhereClause + ";";
+                logger.Info("SqlOpen: command=[" + combined + "]");
 
                 // Setup command object
-                SqlCommand myCommand = new SqlCommand(fs7, aConnection);
+                SqlCommand myCommand = new SqlCommand(combined, aConnection);
                 // Try to open database and read information.
                 rc = myCommand.ExecuteReader();
                 //---------------------------------------(EDIT ZONE END)-----------------------------------------
@@ -848,8 +806,6 @@ namespace ChildCare
         // Handy utility to read a record based on this class' existing index values
         public TriResult SqlRead(SqlDataReader myReader)
         {
-            TriResult rc = TriResult.SUCCESS;
-
             try
             {
                 // Always call Read before accessing data.
@@ -869,7 +825,7 @@ namespace ChildCare
                 mFridayHours = myReader.GetInt32(7);
                 //---------------------------------------(EDIT ZONE END)-----------------------------------------
 
-                return rc;
+                return TriResult.SUCCESS;
             }
             catch (Exception ex)
             {
@@ -883,8 +839,7 @@ namespace ChildCare
         public TriResult SqlSelectByLowerId(string aTableName, SqlConnection aConnection)
         {
             //--------------------------------------BEGIN EDIT ZONE----------------------------------------
-            string fs0 = "LowerID = '" + SqlEscape(mLowerID) + "'";
-            return SqlSelectByWhere(aTableName, aConnection, fs0);
+            return SqlSelectByWhere(aTableName, aConnection, "LowerID = '" + SqlEscape(mLowerID) + "'");
             //---------------------------------------(EDIT ZONE END)-----------------------------------------
         }
 
@@ -919,9 +874,8 @@ namespace ChildCare
             try
             {
                 //--------------------------------------BEGIN EDIT ZONE----------------------------------------
-                TriResult tmpResult = TriResult.SUCCESS;
                 //---------------------There is nothing to do at this time. Leave as last line
-                return tmpResult;
+                return TriResult.SUCCESS;
                 //---------------------------------------(EDIT ZONE END)-----------------------------------------
             }
             catch (Exception ex)

@@ -118,7 +118,7 @@ namespace ChildCare
     
     override public String ToString() 
     { 
-      String aString = 
+      return
           "mUpperID=" + mUpperID
           + ", mLowerID=" + mLowerID
           + ", mVendor='" + mVendor + "'"
@@ -126,19 +126,16 @@ namespace ChildCare
           + ", mWeekEndSaturday='" + mWeekEndSaturday + "'"
           + ", mRate=" + mRate
           ;
-      return aString;
     }
 
     public void Logit(LogLevel aLevel, String aIndent, String aHeader)
     {
-      String aString = LogitToString(aLevel, aIndent, aHeader);
-      logger.Log(aLevel, aString);
+      logger.Log(aLevel, LogitToString(aLevel, aIndent, aHeader));
     }
 
     public void LogitL(LogLevel aLevel, String aIndent, String aHeader)
     {
-      String aString = LogitLToString(aLevel, aIndent, aHeader);
-      logger.Log(aLevel, aString);
+      logger.Log(aLevel, LogitLToString(aLevel, aIndent, aHeader));
     }
 
     public String LogitToString(LogLevel aLevel, String aIndent, String aHeader)
@@ -590,10 +587,7 @@ namespace ChildCare
     {
       try
       {
-        String part1 = "DELETE FROM " + aTableName + " WHERE ";
-        String part2 = aWhereClause;
-        String part5 = ";";
-        String sqlCommand = part1 + part2 + part5;
+        String sqlCommand = "DELETE FROM " + aTableName + " WHERE " + aWhereClause + ";";
 
         TriResult retRs = IdLibrary.RunSqlNonQuery(sqlCommand, aConnection, aTrans, aDbName, aUserID, aPassword);
         if (retRs == TriResult.FAIL)
@@ -658,7 +652,6 @@ namespace ChildCare
 
     public TriResult SqlRead(SqlDataReader myReader)
     {
-      TriResult ret = TriResult.SUCCESS;
       try
       {
         Boolean retbl = myReader.Read();
@@ -672,7 +665,7 @@ namespace ChildCare
         mWeekEndSaturday = myReader.GetString(4);
         mRate = myReader.GetInt32(5);
 
-        return ret;
+        return TriResult.SUCCESS;
       }
       catch (Exception e)
       {
@@ -718,9 +711,7 @@ namespace ChildCare
     {
       try
       {
-        TriResult ret = TriResult.SUCCESS;
-
-        return ret;
+        return TriResult.SUCCESS;
       }
       catch (Exception e)
       {
