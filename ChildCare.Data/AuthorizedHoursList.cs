@@ -631,7 +631,6 @@ namespace ChildCare
             {
                 logger.Info("");      // Make log easier to read
 
-                string upperID = Guid.NewGuid().ToString();
                 list1 = new AuthorizedHoursList("79f2f34e-1f95-4d5b-a6cf-9e8edcdf3b97",
                                         "dfe5f0a1-7e92-49e1-9c24-0670261e2026",
                                         new List<AuthorizedHoursItem>(),
@@ -643,7 +642,6 @@ namespace ChildCare
                 list1.AddItem (AuthorizedHoursItem1);
                 logger.Info("Tester:2: 1 item list string=[" + list1.ToString() + "]");
 
-                upperID = Guid.NewGuid().ToString();
                 list2 = new AuthorizedHoursList(list1);
                 list2.LowerIDValue = Guid.NewGuid().ToString();
                 string list2UpperID = list2.LowerIDValue;
@@ -1428,8 +1426,6 @@ namespace ChildCare
             try
             {
                 TriResult rslt;
-                String command1;
-                String command3;
                 String command;
 
                 // Delete the sub table rows of the rows that the where clause matches first
@@ -1443,9 +1439,7 @@ namespace ChildCare
 
                 // Now delete this table
 
-                command1 = "DELETE FROM " + aTableName + " WHERE ";
-                command3 = ";";
-                command = command1 + aWhereClause + command3;
+                command = "DELETE FROM " + aTableName + " WHERE " + aWhereClause + ";";
 
                 rslt = IdLibrary.RunSqlNonQuery(command, aConnection, aTrans, aDbName, aUserID, aPassword);
                 if (rslt == TriResult.FAIL)
@@ -1495,8 +1489,6 @@ namespace ChildCare
         /// <param name="myReader">SqlDataReader to read from.</param>
         public TriResult SqlRead(SqlDataReader myReader)
         {
-            TriResult rslt = TriResult.SUCCESS;
-
             try
             {
                 Boolean rsltBool = myReader.Read();
@@ -1512,7 +1504,7 @@ namespace ChildCare
                 mCurIdx = myReader.GetInt32(2);
                 mHeader = myReader.GetString(3);
 
-                return (rslt);
+                return (TriResult.SUCCESS);
             }
             catch (Exception ex)
             {

@@ -330,30 +330,21 @@ namespace ChildCare
 
         public override string ToString()
         {
-            string msg;
-
-            msg = "mUpperID=" + mUpperID
+            return "mUpperID=" + mUpperID
                 + ", mLowerID=" + mLowerID
                 + ", mTheList='" + mTheList.ToString() + "'"
                 + ", mCurIdx=" + mCurIdx
                 + ", mHeader='" + mHeader + "'";
-            return msg;
         }
 
         public void Logit(NLog.LogLevel aLevel, string aIndent, string aHeader)
         {
-            string msg;
-
-            msg = LogitToString(aLevel, aIndent, aHeader);
-            logger.Log(aLevel, msg);
+            logger.Log(aLevel, LogitToString(aLevel, aIndent, aHeader));
         }
 
         public void LogitL(NLog.LogLevel aLevel, string aIndent, string aHeader)
         {
-            string msg;
-
-            msg = LogitLToString(aLevel, aIndent, aHeader);
-            logger.Log(aLevel, msg);
+            logger.Log(aLevel, LogitLToString(aLevel, aIndent, aHeader));
         }
 
         public string LogitToString (NLog.LogLevel aLevel, string aIndent, string aHeader)
@@ -497,7 +488,6 @@ namespace ChildCare
             try
             {
                 logger.Info ("");
-                String date1 = Guid.NewGuid().ToString();
 
                 // build a list with one item
                 String upperID = "2bcfa4a5-fc22-4960-9f1a-825d92ef44a8";
@@ -511,7 +501,6 @@ namespace ChildCare
                 logger.Info ( "Tester:2: 1 item list string=[" + list1.ToString() + "]" );
 
                 // build a second list
-                String f2date = Guid.NewGuid().ToString();
                 list2 = new ChildHoursList (list1);
 
                 // First sub-list gets 2nd new upper key; set it on all sub-items
@@ -650,8 +639,7 @@ namespace ChildCare
 
             foreach ( ChildHoursItem aItem in mTheList )
             {
-                bool b1 = aItem.UpdateSample();
-                if ( !b1 ) return false;
+                if ( !aItem.UpdateSample() ) return false;
             }
 
             return true;
@@ -1023,9 +1011,6 @@ namespace ChildCare
             try
             {
                 TriResult result;
-                string command1;
-                string command2;
-                string command3;
                 string command;
 
                 // the items of the rows that the where clause matches
@@ -1036,10 +1021,7 @@ namespace ChildCare
                     return TriResult.FAIL;
                 }
 
-                command1 = "DELETE FROM " + aTableName + " WHERE ";
-                command2 = aWhereClause;
-                command3 = ";";
-                command = command1 + command2 + command3;
+                command = "DELETE FROM " + aTableName + " WHERE " + aWhereClause + ";";
 
                 result = RunSqlNonQuery ( command, aConnection, aTrans, aDbName, aUserID, aPassword );
                 if ( result == TriResult.FAIL )
@@ -1095,7 +1077,6 @@ namespace ChildCare
         // Call SqlRead after SqlOpen returns a reader, to check whether more rows are available
         public TriResult SqlRead ( SqlDataReader myReader )
         {
-            TriResult result = TriResult.SUCCESS;
             bool readResult;
 
             try
@@ -1113,7 +1094,7 @@ namespace ChildCare
                 mCurIdx = myReader.GetInt32 ( 2 );
                 mHeader = myReader.GetString ( 3 );
 
-                return result;
+                return TriResult.SUCCESS;
             }
             catch (Exception ex)
             {

@@ -353,7 +353,6 @@ namespace ChildCare {
       try {
         string tmpString;
         logger.Info("");
-        tmpString = Guid.NewGuid().ToString();
 
         list1 = new ParentHoursList("408e6e56-e283-45a0-bc84-ea0ec98be921", "ad58e92c-9f93-421e-b2dd-61f1aed943b2"
             , new List<ParentHoursItem>()
@@ -364,7 +363,6 @@ namespace ChildCare {
         list1.AddItem(item1);
         logger.Info("Tester:2: 1 item list string=[" + list1.ToString() + "]");
         //
-        tmpString = Guid.NewGuid().ToString();
         list2 = new ParentHoursList(list1);
         // Copy constructor created a dup so UpperIdValue no properly conform to list1.
         list2.LowerIDValue = Guid.NewGuid().ToString();
@@ -747,10 +745,7 @@ namespace ChildCare {
           return TriResult.FAIL;
         }
 
-        string start = "DELETE FROM " + aTableName + " WHERE ";
-        string mid = aWhereClause;
-        string end = ";";
-        string statement = start + mid + end;
+        string statement = "DELETE FROM " + aTableName + " WHERE " + aWhereClause + ";";
 
         result = RunSqlNonQuery(statement, aConnection, aTrans, aDbName, aUserID, aPassword);
         if (result == TriResult.FAIL) {
@@ -788,7 +783,6 @@ namespace ChildCare {
     }
 
     public TriResult SqlRead(SqlDataReader myReader) {
-      var result = TriResult.SUCCESS;
       bool bRead;
 
       try {
@@ -801,7 +795,7 @@ namespace ChildCare {
         mTheList = new List<ParentHoursItem>();
         mCurIdx = myReader.GetInt32(2);
         mHeader = myReader.GetString(3);
-        return result;
+        return TriResult.SUCCESS;
       } catch (Exception e) {
         logger.Error("SqlRead: Got ex: " + e);
         if ((myReader != null) && (!myReader.IsClosed))
