@@ -250,14 +250,14 @@ namespace ChildCare
 			string testFile = "testAuthorizedHours.xml";
 			bool boolResult;
 			AuthorizedHoursItem item1, item2, item3;
-			string liID = Guid.NewGuid().ToString();
+			string upperID = Guid.NewGuid().ToString();
 
 			logger.Info("");
 			logger.Info("Tester:1:");
 			try
 			{
 				item1 = new AuthorizedHoursItem();
-				item2 = BuildSample(liID, 1);
+				item2 = BuildSample(upperID, 1);
 				item3 = new AuthorizedHoursItem(item2);
 				item3.UpperIDValue = "2469186b-816c-4890-a819-561bc4649b25";
 			}
@@ -316,25 +316,25 @@ namespace ChildCare
 		{
 			logger.Info("BuildSample: aUpperValue='" + aUpperValue + "'");
 			AuthorizedHoursItem rc;
-			string aLowerID = Guid.NewGuid().ToString();
+			string lowerID = Guid.NewGuid().ToString();
 
 			if(1==aValue)
 			{
 				rc = new AuthorizedHoursItem("804294e9-c37b-44bf-bd79-c3b43487891a","70278bef-aac3-4af5-9bcb-a369a5323658","e20254df-ca76-4f84-84ef-8854f71c373b",1,1,1,1,1);
 				rc.UpperIDValue = aUpperValue;
-				rc.LowerIDValue = aLowerID;
+				rc.LowerIDValue = lowerID;
 			}
 			else if(2==aValue)
 			{
 				rc = new AuthorizedHoursItem("88241ab2-3a9a-4fba-8d43-6d95dcc417af","eb1c3804-0f1a-42d7-a74d-be49b06f5ba6","5c18b0b4-9b9e-431e-956a-c65063d05972",2,2,2,2,2);
 				rc.UpperIDValue = aUpperValue;
-				rc.LowerIDValue = aLowerID;
+				rc.LowerIDValue = lowerID;
 			}
 			else if(3==aValue)
 			{
 				rc = new AuthorizedHoursItem("610afec1-042a-4e82-aad8-82d58bc8afeb","3c3ab5f6-d1c1-4a13-a3cd-f78183acc85d","46156619-a2fb-4a0a-b3cb-71ce47071cdd",3,3,3,3,3);
 				rc.UpperIDValue = aUpperValue;
-				rc.LowerIDValue = aLowerID;
+				rc.LowerIDValue = lowerID;
 			}
 			else
 			{
@@ -783,9 +783,9 @@ namespace ChildCare
 		{
 			try
 			{
-				bool r;
-				r = myReader.Read();
-				if(false == r)
+				bool hasRow;
+				hasRow = myReader.Read();
+				if(false == hasRow)
 					return(IdLibrary.TriResult.NOTFOUND);
 
 				// UpperID, LowerID, RequestID, MondayHours, TuesdayHours, WednesdayHours, ThursdayHours, FridayHours
@@ -870,13 +870,13 @@ namespace ChildCare
 			SqlTransaction myTrans = null;
 			AuthorizedHoursItem fi1, fi2;
 			string whereClause;
-			string liID = Guid.NewGuid().ToString();
+			string upperID = Guid.NewGuid().ToString();
 
 			logger.Info("");
 			logger.Info("TestDatabase:1:");
 			try
 			{
-				fi1 = BuildSample(liID, 1);
+				fi1 = BuildSample(upperID, 1);
 				fi1.Logit(NLog.LogLevel.Info,"","TestDatabase: Sample record:");
 			}
 			catch (Exception ex)

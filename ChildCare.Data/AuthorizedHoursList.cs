@@ -638,8 +638,8 @@ namespace ChildCare
                                         "bbb");
 
                 string list1UpperID = list1.LowerIDValue;
-                AuthorizedHoursItem AuthorizedHoursItem1 = AuthorizedHoursItem.BuildSample(list1UpperID, 1);
-                list1.AddItem (AuthorizedHoursItem1);
+                AuthorizedHoursItem item1 = AuthorizedHoursItem.BuildSample(list1UpperID, 1);
+                list1.AddItem (item1);
                 logger.Info("Tester:2: 1 item list string=[" + list1.ToString() + "]");
 
                 list2 = new AuthorizedHoursList(list1);

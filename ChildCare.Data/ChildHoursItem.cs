@@ -272,20 +272,20 @@ namespace ChildCare
             bool tstResult;
 
             //--------------------------------------BEGIN EDIT ZONE----------------------------------------
-            string ts1 = System.Guid.NewGuid().ToString();
+            string upperID = System.Guid.NewGuid().ToString();
 
             logger.Info("");
             logger.Info("Tester:1:");
             ChildHoursItem fi1;
             ChildHoursItem fi2;
-            ChildHoursItem sfi1;
+            ChildHoursItem fi3;
 
             try
             {
                 fi1 = new ChildHoursItem();
-                fi2 = ChildHoursItem.BuildSample(ts1, 1);
-                sfi1 = new ChildHoursItem(fi2);
-                sfi1.UpperIDValue = "9fe6444f-6ea3-4466-a4c0-686e65e310e3";
+                fi2 = ChildHoursItem.BuildSample(upperID, 1);
+                fi3 = new ChildHoursItem(fi2);
+                fi3.UpperIDValue = "9fe6444f-6ea3-4466-a4c0-686e65e310e3";
             }
             catch (Exception ex)
             {
@@ -301,7 +301,7 @@ namespace ChildCare
                 fi2.Logit(LogLevel.Info, "", "Tester: Logit without indent:");
 
                 // Check logitl
-                sfi1.LogitL(LogLevel.Info, "   ", "Tester: LogitL with indent:");
+                fi3.LogitL(LogLevel.Info, "   ", "Tester: LogitL with indent:");
             }
             catch (Exception ex)
             {
@@ -347,26 +347,26 @@ namespace ChildCare
         {
             //--------------------------------------BEGIN EDIT ZONE----------------------------------------
             logger.Info("BuildSample: aUpperValue='" + aUpperValue + "'");
-            string ts1 = System.Guid.NewGuid().ToString();
+            string lowerID = System.Guid.NewGuid().ToString();
             if (aValue == 1)
             {
                 ChildHoursItem fi1 = new ChildHoursItem("0fe64912-addf-4036-8dc9-b9facfab6aa1", "76235e45-58a3-4498-97d6-d61188099940", "b9c05d4e-a47f-478b-9ffc-5db31d971547", 1, 1, 1, 1, 1);
                 fi1.UpperIDValue = aUpperValue;
-                fi1.LowerIDValue = ts1;
+                fi1.LowerIDValue = lowerID;
                 return fi1;
             }
             else if (aValue == 2)
             {
                 ChildHoursItem fi1 = new ChildHoursItem("58d8a3ba-a7c0-4718-88de-fd359d2bed7d", "b754517f-7e1a-4290-b6e8-fd91f247dbd2", "65f6afc8-a4a6-431f-8ef4-9168f5379bb6", 2, 2, 2, 2, 2);
                 fi1.UpperIDValue = aUpperValue;
-                fi1.LowerIDValue = ts1;
+                fi1.LowerIDValue = lowerID;
                 return fi1;
             }
             else if (aValue == 3)
             {
                 ChildHoursItem fi1 = new ChildHoursItem("6b33074d-4b4f-45ec-b799-4c1a0d2dd63a", "c1ede3e3-4993-4184-bbb3-827293366641", "46495bc3-8616-4f1b-94f1-d770ddf9a2d4", 3, 3, 3, 3, 3);
                 fi1.UpperIDValue = aUpperValue;
-                fi1.LowerIDValue = ts1;
+                fi1.LowerIDValue = lowerID;
                 return fi1;
             }
             else
@@ -890,19 +890,19 @@ namespace ChildCare
         {
             TriResult ures, sqlRes;
             SqlConnection myConnection = null;
-            SqlTransaction aTrans = null;
+            SqlTransaction myTrans = null;
 
             //--------------------------------------BEGIN EDIT ZONE----------------------------------------
-            string ts1 = System.Guid.NewGuid().ToString();
+            string upperID = System.Guid.NewGuid().ToString();
 
             logger.Info("");
             logger.Info("TestDatabase:1:");
             ChildHoursItem fi1, fi2;
-            string buff;
+            string whereClause;
 
             try
             {
-                fi1 = BuildSample(ts1, 1);
+                fi1 = BuildSample(upperID, 1);
                 fi1.Logit(LogLevel.Info, "", "TestDatabase: Sample record:");
             }
             catch (Exception ex)
@@ -932,8 +932,8 @@ namespace ChildCare
             logger.Info("TestDatabase:3: Testing initial DropTable");
             try
             {
-                aTrans = myConnection.BeginTransaction();
-                ures = DropTable("ChildHoursItem", myConnection, aTrans);
+                myTrans = myConnection.BeginTransaction();
+                ures = DropTable("ChildHoursItem", myConnection, myTrans);
                 if (IdLibrary.AnyIdError(ures))
                 {
                     logger.Info("TestDatabase: Initial drop of 'ChildHoursItem' returned " + ures + ", ignore");
@@ -942,16 +942,16 @@ namespace ChildCare
                 {
                     logger.Info("TestDatabase: Initial drop of 'ChildHoursItem' returned " + ures);
                 }
-                aTrans.Commit();
-                aTrans = null;
+                myTrans.Commit();
+                myTrans = null;
             }
             catch (Exception ex)
             {
                 logger.Error("TestDatabase: DropTable test got ex: " + ex);
-                if (aTrans != null)
+                if (myTrans != null)
                 {
-                    aTrans.Rollback();
-                    aTrans = null;
+                    myTrans.Rollback();
+                    myTrans = null;
                 }
                 myConnection.Close();
                 return false;
@@ -961,28 +961,28 @@ namespace ChildCare
             logger.Info("TestDatabase:4: Testing CreateTable");
             try
             {
-                aTrans = myConnection.BeginTransaction();
-                ures = CreateTable("ChildHoursItem", myConnection, aTrans);
+                myTrans = myConnection.BeginTransaction();
+                ures = CreateTable("ChildHoursItem", myConnection, myTrans);
                 logger.Info("TestDatabase: CreateTable test returned " + ures.ToString());
                 if (IdLibrary.AnyIdError(ures))
                 {
                     logger.Info("TestDatabase: Create of 'ChildHoursItem' failed (Cnt=" + ures.ToString() + ")");
-                    aTrans.Rollback();
-                    aTrans = null;
+                    myTrans.Rollback();
+                    myTrans = null;
                     myConnection.Close();
                     return false;
                 }
                 logger.Info("TestDatabase: Create of 'ChildHoursItem' success");
-                aTrans.Commit();
-                aTrans = null;
+                myTrans.Commit();
+                myTrans = null;
             }
             catch (Exception ex)
             {
                 logger.Error("TestDatabase: CreateTable test got ex: " + ex);
-                if (aTrans != null)
+                if (myTrans != null)
                 {
-                    aTrans.Rollback();
-                    aTrans = null;
+                    myTrans.Rollback();
+                    myTrans = null;
                 }
                 myConnection.Close();
                 return false;
@@ -1005,18 +1005,18 @@ namespace ChildCare
                 }
 
                 // Add a test record
-                aTrans = myConnection.BeginTransaction();
-                ures = fi1.InsertRecord("ChildHoursItem", myConnection, aTrans);
+                myTrans = myConnection.BeginTransaction();
+                ures = fi1.InsertRecord("ChildHoursItem", myConnection, myTrans);
                 if (IdLibrary.AnyIdError(ures))
                 {
                     logger.Info("TestDatabase: Insert record 1 for 'ChildHoursItem' failed (Cnt=" + ures.ToString() + ")");
-                    aTrans.Rollback();
-                    aTrans = null;
+                    myTrans.Rollback();
+                    myTrans = null;
                     myConnection.Close();
                     return false;
                 }
-                aTrans.Commit();
-                aTrans = null;
+                myTrans.Commit();
+                myTrans = null;
 
                 // Attempt to select to verify it is there
                 fi2 = new ChildHoursItem();
@@ -1034,10 +1034,10 @@ namespace ChildCare
             catch (Exception ex)
             {
                 logger.Error("TestDatabase: InsertRecord test got ex: " + ex);
-                if (aTrans != null)
+                if (myTrans != null)
                 {
-                    aTrans.Rollback();
-                    aTrans = null;
+                    myTrans.Rollback();
+                    myTrans = null;
                 }
                 myConnection.Close();
                 return false;
@@ -1048,7 +1048,7 @@ namespace ChildCare
             try
             {
                 // Remember how to find this record for later use
-                buff = "LowerID = '" + SqlEscape(fi1.mLowerID) + "'";
+                whereClause = "LowerID = '" + SqlEscape(fi1.mLowerID) + "'";
 
                 // Update it
                 if (!fi1.UpdateSample())
@@ -1060,22 +1060,22 @@ namespace ChildCare
 
                 fi1.Logit(LogLevel.Info, "", "TestDatabase: After update sample:");
 
-                aTrans = myConnection.BeginTransaction();
-                ures = fi1.UpdateRecordByLowerId("ChildHoursItem", myConnection, aTrans);
+                myTrans = myConnection.BeginTransaction();
+                ures = fi1.UpdateRecordByLowerId("ChildHoursItem", myConnection, myTrans);
                 if (ures != TriResult.SUCCESS)
                 {
                     logger.Info("TestDatabase: Update record 1 for 'ChildHoursItem' failed (Cnt=" + ures.ToString() + ")");
-                    aTrans.Rollback();
+                    myTrans.Rollback();
                     myConnection.Close();
                     return false;
                 }
-                aTrans.Commit();
-                aTrans = null;
+                myTrans.Commit();
+                myTrans = null;
 
                 // Attempt to select it again
                 fi2 = new ChildHoursItem();
                 fi2.mLowerID = fi1.mLowerID;
-                sqlRes = fi2.SqlSelectByWhere("ChildHoursItem", myConnection, buff);
+                sqlRes = fi2.SqlSelectByWhere("ChildHoursItem", myConnection, whereClause);
                 if (sqlRes != TriResult.SUCCESS)
                 {
                     logger.Info("TestDatabase:6.4: Failed to get " + fi1.mLowerID + " record from db.");
@@ -1088,10 +1088,10 @@ namespace ChildCare
             catch (Exception ex)
             {
                 logger.Error("TestDatabase: UpdateRecord test got ex: " + ex);
-                if (aTrans != null)
+                if (myTrans != null)
                 {
-                    aTrans.Rollback();
-                    aTrans = null;
+                    myTrans.Rollback();
+                    myTrans = null;
                 }
                 myConnection.Close();
                 return false;
@@ -1101,7 +1101,7 @@ namespace ChildCare
             if (aDeleteAtEnd)
             {
                 // Delete the record
-                if (!TestDatabaseFinalRecordDelete(myConnection, fi1, buff))
+                if (!TestDatabaseFinalRecordDelete(myConnection, fi1, whereClause))
                 {
                     logger.Info("TestDatabase: TestDatabaseFinalRecordDelete() failed");
                     myConnection.Close();
@@ -1126,26 +1126,26 @@ namespace ChildCare
         {
             TriResult ures;
             ChildHoursItem fi2;
-            SqlTransaction aTrans = null;
+            SqlTransaction myTrans = null;
 
             // Delete the record
             logger.Info("TestDatabaseFinalRecordDelete:1: Testing DeleteRecordByWhere");
             try
             {
-                aTrans = myConnection.BeginTransaction();
-                ures = fi1.DeleteRecordByWhere("ChildHoursItem", myConnection, aTrans, whereClause);
+                myTrans = myConnection.BeginTransaction();
+                ures = fi1.DeleteRecordByWhere("ChildHoursItem", myConnection, myTrans, whereClause);
                 if (ures != TriResult.SUCCESS)
                 {
                     logger.Info("TestDatabaseFinalTableDelete: Delete record for 'ChildHoursItem' failed (Cnt=" + ures.ToString() + ")");
-                    if (aTrans != null)
+                    if (myTrans != null)
                     {
-                        aTrans.Rollback();
-                        aTrans = null;
+                        myTrans.Rollback();
+                        myTrans = null;
                     }
                     return false;
                 }
-                aTrans.Commit();
-                aTrans = null;
+                myTrans.Commit();
+                myTrans = null;
 
                 // Attempt to select it again
                 fi2 = new ChildHoursItem();
@@ -1161,10 +1161,10 @@ namespace ChildCare
             catch (Exception ex)
             {
                 logger.Error("TestDatabaseFinalRecordDelete: DeleteRecordByWhere test got ex: " + ex);
-                if (aTrans != null)
+                if (myTrans != null)
                 {
-                    aTrans.Rollback();
-                    aTrans = null;
+                    myTrans.Rollback();
+                    myTrans = null;
                 }
                 return false;
             }
@@ -1175,36 +1175,36 @@ namespace ChildCare
         {
             // Drop the table
             TriResult ures;
-            SqlTransaction aTrans = null;
+            SqlTransaction myTrans = null;
 
             logger.Info("TestDatabaseDropTable:1: Testing final DropTable");
             try
             {
-                aTrans = myConnection.BeginTransaction();
-                ures = DropTable("ChildHoursItem", myConnection, aTrans);
+                myTrans = myConnection.BeginTransaction();
+                ures = DropTable("ChildHoursItem", myConnection, myTrans);
                 if (ures != TriResult.SUCCESS)
                 {
                     logger.Info("TestDatabaseDropTable: Final drop of 'ChildHoursItem' returned " + ures.ToString() + ", returning false");
-                    if (aTrans != null)
+                    if (myTrans != null)
                     {
-                        aTrans.Rollback();
-                        aTrans = null;
+                        myTrans.Rollback();
+                        myTrans = null;
                     }
                     return false;
                 }
                 logger.Info("TestDatabaseDropTable: test completed successfully");
-                aTrans.Commit();
-                aTrans = null;
+                myTrans.Commit();
+                myTrans = null;
 
                 return true;
             }
             catch (Exception ex)
             {
                 logger.Error("TestDatabaseDropTable: got ex: " + ex);
-                if (aTrans != null)
+                if (myTrans != null)
                 {
-                    aTrans.Rollback();
-                    aTrans = null;
+                    myTrans.Rollback();
+                    myTrans = null;
                 }
                 return false;
             }

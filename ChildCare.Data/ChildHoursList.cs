@@ -1243,15 +1243,15 @@ namespace ChildCare
             SqlTransaction myTrans = null;
             ChildHoursList sampleList, readInList;
             string whereClause;
-            string date1 = Guid.NewGuid().ToString();
+            string upperID = Guid.NewGuid().ToString();
 
             logger.Info ("");
-            logger.Info ("TestDatabase:1: upperID=" + date1);
+            logger.Info ("TestDatabase:1: upperID=" + upperID);
 
             // build test data
             try
             {
-                sampleList = ChildHoursList.BuildSample ( date1, 1 );
+                sampleList = ChildHoursList.BuildSample ( upperID, 1 );
                 sampleList.Logit ( NLog.LogLevel.Info, "", "TestDatabase: Sample list:" );
             }
             catch (Exception ex)
@@ -1365,7 +1365,7 @@ namespace ChildCare
 
                 // c.2 search for ChildHoursList
                 readInList = new ChildHoursList ();
-                whereClause = "UpperID = '" + date1 + "'";
+                whereClause = "UpperID = '" + upperID + "'";
                 result = readInList.SqlSelectByWhere ( "ChildHoursList", myConnection, whereClause );
                 if ( result != TriResult.SUCCESS )
                 {
@@ -1421,7 +1421,7 @@ namespace ChildCare
                 // d. search for updated list
                 myTrans = null;
                 readInList = new ChildHoursList ();
-                whereClause = "UpperID = '" + date1 + "'";
+                whereClause = "UpperID = '" + upperID + "'";
                 result = readInList.SqlSelectByWhere ( "ChildHoursList", myConnection, whereClause );
                 if ( result != TriResult.SUCCESS )
                 {
@@ -1447,7 +1447,7 @@ namespace ChildCare
             // *** e. Test Db -- DeleteRecordByLowerId ***
             if ( aDeleteAtEnd )
             {
-                if ( !TestDatabaseFinalRecordDelete ( date1, myConnection, sampleList, whereClause ) )
+                if ( !TestDatabaseFinalRecordDelete ( upperID, myConnection, sampleList, whereClause ) )
                 {
                     logger.Info ("TestDatabase: TestDatabaseFinalTableDelete() failed");
                     myConnection.Close ();

@@ -188,7 +188,7 @@ namespace ChildCare
             }
             catch ( Exception ex)
             {
-                TriResult threResult ;
+                TriResult result ;
 
                 // NOTFOUND is chosen only by matching this text in the exception message, so it
                 // depends on the server's message wording and language; any other exception gives
@@ -196,12 +196,12 @@ namespace ChildCare
                 if ( ex.Message.Contains("because it does not exist"))
                 {
                     logger.Info("RunSqlNonQuery: Got ex: " + ex.Message + ", returning NOTFOUND") ;
-                    threResult = TriResult.NOTFOUND ;
+                    result = TriResult.NOTFOUND ;
                 }
                 else
                 {
                     logger.Error("RunSqlNonQuery: Got ex: " + ex.Message + ", returning FAIL") ;
-                    threResult = TriResult.FAIL ;
+                    result = TriResult.FAIL ;
                 }
 
                 logger.Info("RunSqlNonQuery: aCommand was'" + aCommand + "'") ;
@@ -212,7 +212,7 @@ namespace ChildCare
                     if ( conn != null)
                         conn.Close() ;
 
-                return( threResult) ;
+                return( result) ;
             }
         }
 

@@ -217,8 +217,8 @@ namespace ChildCare
         String xml;
         using (StreamReader sr = new StreamReader(fileName))
           xml = sr.ReadToEnd();
-        ParentHoursItem newRecode = FromXML(xml);
-        this.Set(newRecode);
+        ParentHoursItem newRecord = FromXML(xml);
+        this.Set(newRecord);
       } catch (Exception e) {
         logger.Info("ReadFile: Got exception '" + e + "'");
         return false;
@@ -654,8 +654,8 @@ namespace ChildCare
     {
       try
       {
-        Boolean retbl = myReader.Read();
-        if (!retbl)
+        Boolean hasRow = myReader.Read();
+        if (!hasRow)
           return TriResult.NOTFOUND;
 
         mUpperID = myReader.GetGuid(0).ToString();

@@ -265,14 +265,14 @@ namespace ChildCare
             {
                 case TransType.CREATE:
                     {
-                        IdLibrary.TriResult trisult = ParentHoursItem.CreateTable("ParentHours", aConnection, aTransaction);
-                        if (trisult == IdLibrary.TriResult.SUCCESS) result = true; else aMessage = "Create Table Error: Maybe need to delete table first?";
+                        IdLibrary.TriResult triResult = ParentHoursItem.CreateTable("ParentHours", aConnection, aTransaction);
+                        if (triResult == IdLibrary.TriResult.SUCCESS) result = true; else aMessage = "Create Table Error: Maybe need to delete table first?";
                     }
                     break;
                 case TransType.DROP:
                     {
-                        IdLibrary.TriResult trisult = ParentHoursItem.DropTable("ParentHours", aConnection, aTransaction);
-                        if (trisult == IdLibrary.TriResult.SUCCESS) result = true; else aMessage = "Delete Table Error: Maybe need to create table first?";
+                        IdLibrary.TriResult triResult = ParentHoursItem.DropTable("ParentHours", aConnection, aTransaction);
+                        if (triResult == IdLibrary.TriResult.SUCCESS) result = true; else aMessage = "Delete Table Error: Maybe need to create table first?";
                     }
                     break;
                 case TransType.FIND_RECID:
@@ -280,8 +280,8 @@ namespace ChildCare
                         ParentHoursItem newItem = new ParentHoursItem();
                         newItem.LowerIDValue = aArg1;
 
-                        IdLibrary.TriResult trisult = newItem.SqlSelectByLowerId("ParentHours", aConnection);
-                        if (trisult == IdLibrary.TriResult.SUCCESS)
+                        IdLibrary.TriResult triResult = newItem.SqlSelectByLowerId("ParentHours", aConnection);
+                        if (triResult == IdLibrary.TriResult.SUCCESS)
                         {
                             result = true;
                             mItem = newItem;
@@ -294,8 +294,8 @@ namespace ChildCare
                         ParentHoursItem newItem = new ParentHoursItem();
                         string claimId = (aArg1 ?? "").Replace("'", "''");
 
-                        IdLibrary.TriResult trisult = newItem.SqlSelectByWhere("ParentHours", aConnection, $"ClaimID = '{claimId}'");
-                        if (trisult == IdLibrary.TriResult.SUCCESS)
+                        IdLibrary.TriResult triResult = newItem.SqlSelectByWhere("ParentHours", aConnection, $"ClaimID = '{claimId}'");
+                        if (triResult == IdLibrary.TriResult.SUCCESS)
                         {
                             result = true;
                             mItem = newItem;
@@ -305,20 +305,20 @@ namespace ChildCare
                     break;
                 case TransType.ADD:
                     {
-                        IdLibrary.TriResult trisult = mItem.InsertRecord("ParentHours", aConnection, aTransaction);
-                        if (trisult == IdLibrary.TriResult.SUCCESS) result = true; else aMessage = "Insert record Error";
+                        IdLibrary.TriResult triResult = mItem.InsertRecord("ParentHours", aConnection, aTransaction);
+                        if (triResult == IdLibrary.TriResult.SUCCESS) result = true; else aMessage = "Insert record Error";
                     }
                     break;
                 case TransType.MODIFY:
                     {
-                        IdLibrary.TriResult trisult = mItem.UpdateRecordByLowerId("ParentHours", aConnection, aTransaction);
-                        if (trisult == IdLibrary.TriResult.SUCCESS) result = true; else aMessage = "Update record Error";
+                        IdLibrary.TriResult triResult = mItem.UpdateRecordByLowerId("ParentHours", aConnection, aTransaction);
+                        if (triResult == IdLibrary.TriResult.SUCCESS) result = true; else aMessage = "Update record Error";
                     }
                     break;
                 case TransType.DELETE:
                     {
-                        IdLibrary.TriResult trisult = mItem.DeleteRecordByLowerId("ParentHours", aConnection, aTransaction);
-                        if (trisult == IdLibrary.TriResult.SUCCESS) result = true; else aMessage = "Delete record Error";
+                        IdLibrary.TriResult triResult = mItem.DeleteRecordByLowerId("ParentHours", aConnection, aTransaction);
+                        if (triResult == IdLibrary.TriResult.SUCCESS) result = true; else aMessage = "Delete record Error";
                     }
                     break;
                 default:
