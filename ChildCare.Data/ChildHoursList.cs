@@ -1260,7 +1260,7 @@ namespace ChildCare
                 return false;
             }
 
-            // *** q. Test Db -- open connection ***
+            // *** Test Db -- open connection ***
             logger.Info ("TestDatabase:2: Testing OpenDb");
 
             try
@@ -1278,7 +1278,7 @@ namespace ChildCare
                 return false;
             }
 
-            // *** a. Test Db -- Drop ***
+            // *** Test Db -- Drop ***
             logger.Info ("TestDatabase:3: Testing initial DropTable");
 
             try
@@ -1308,7 +1308,7 @@ namespace ChildCare
             myTrans.Commit ();
             myTrans = null;
 
-            // *** b. Test Db -- Create ***
+            // *** Test Db -- Create ***
             logger.Info ("TestDatabase:4: Testing CreateTable");
 
             try
@@ -1342,7 +1342,7 @@ namespace ChildCare
             myTrans.Commit ();
             myTrans = null;
 
-            // *** c.1 Test Db -- Insert ***
+            // *** Test Db -- Insert ***
             logger.Info ("TestDatabase:5: Testing InsertRecord");
 
             try
@@ -1363,7 +1363,7 @@ namespace ChildCare
                 myTrans.Commit ();
                 myTrans = null;
 
-                // c.2 search for ChildHoursList
+                // search for ChildHoursList
                 readInList = new ChildHoursList ();
                 whereClause = "UpperID = '" + upperID + "'";
                 result = readInList.SqlSelectByWhere ( "ChildHoursList", myConnection, whereClause );
@@ -1389,7 +1389,7 @@ namespace ChildCare
                 return false;
             }
 
-            // *** d. Test Db -- UpdateRecordByLowerId ***
+            // *** Test Db -- UpdateRecordByLowerId ***
             logger.Info ("TestDatabase:6: Testing UpdateRecordbyLowerId");
 
             try
@@ -1418,7 +1418,7 @@ namespace ChildCare
                 sampleList.Logit ( NLog.LogLevel.Info, "", "TestDatabase: After update sample:" );
                 myTrans.Commit ();
 
-                // d. search for updated list
+                // search for updated list
                 myTrans = null;
                 readInList = new ChildHoursList ();
                 whereClause = "UpperID = '" + upperID + "'";
@@ -1444,7 +1444,7 @@ namespace ChildCare
                 return false;
             }
 
-            // *** e. Test Db -- DeleteRecordByLowerId ***
+            // *** Test Db -- DeleteRecordByLowerId ***
             if ( aDeleteAtEnd )
             {
                 if ( !TestDatabaseFinalRecordDelete ( upperID, myConnection, sampleList, whereClause ) )
@@ -1462,7 +1462,7 @@ namespace ChildCare
                 }
             }
 
-            // *** f. close the connection ***
+            // *** close the connection ***
             logger.Info ("TestDatabase: tests completed successfully");
             myConnection.Close ();
 
@@ -1494,7 +1494,7 @@ namespace ChildCare
                 }
                 myTrans.Commit ();
 
-                // e. search for deleted list
+                // search for deleted list
                 myTrans = null;
                 readInList = new ChildHoursList ();
                 whereClause = "UpperID = '" + aUpperID + "'";
@@ -1524,7 +1524,7 @@ namespace ChildCare
             TriResult result;
             SqlTransaction myTrans = null;
 
-            // f2. final test of delete
+            // final test of delete
             logger.Info ("TestDatabaseDrop:1: Testing final DropTable");
 
             try
