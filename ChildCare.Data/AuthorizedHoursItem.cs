@@ -406,10 +406,9 @@ namespace ChildCare
 			try
 			{
 				IdLibrary.TriResult result;
-				string temp1 = "CREATE TABLE " + aTableName + "(";
-				string temp2 = "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), RequestID UNIQUEIDENTIFIER DEFAULT NEWID(), MondayHours int, TuesdayHours int, WednesdayHours int, ThursdayHours int, FridayHours int";
-				string temp4 = ")";
-				string command = temp1 + temp2 + temp4;
+				string command = "CREATE TABLE " + aTableName + "("
+					+ "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), RequestID UNIQUEIDENTIFIER DEFAULT NEWID(), MondayHours int, TuesdayHours int, WednesdayHours int, ThursdayHours int, FridayHours int"
+					+ ")";
 
 				result = IdLibrary.RunSqlNonQuery(command,aConnection,aTrans,aDbName,aUserID,aPassword);
 				logger.Trace("CreateTable: RunSql returned " + result);
@@ -553,12 +552,11 @@ namespace ChildCare
 			try
 			{
 				IdLibrary.TriResult result;
-				string temp1 = "INSERT INTO " + aTableName + " (";
-				string temp2 = "UpperID, LowerID, RequestID, MondayHours, TuesdayHours, WednesdayHours, ThursdayHours, FridayHours";
-				string temp3 = ") Values (";
-				string temp4 = "'" + SqlQuote(mUpperID) + "', '" + SqlQuote(mLowerID) + "', '" + SqlQuote(mRequestID) + "', " + mMondayHours + ", " + mTuesdayHours + ", " + mWednesdayHours + ", " + mThursdayHours + ", " + mFridayHours;
-				string temp5 = ");";
-				string command = temp1 + temp2 + temp3 + temp4 + temp5;
+				string command = "INSERT INTO " + aTableName + " ("
+					+ "UpperID, LowerID, RequestID, MondayHours, TuesdayHours, WednesdayHours, ThursdayHours, FridayHours"
+					+ ") Values ("
+					+ "'" + SqlQuote(mUpperID) + "', '" + SqlQuote(mLowerID) + "', '" + SqlQuote(mRequestID) + "', " + mMondayHours + ", " + mTuesdayHours + ", " + mWednesdayHours + ", " + mThursdayHours + ", " + mFridayHours
+					+ ");";
 
 				result = IdLibrary.RunSqlNonQuery(command,aConnection,aTrans,aDbName,aUserID,aPassword);
 				logger.Info("InsertRecord:2: RunSqlNonQuery returned " + result);
@@ -627,12 +625,11 @@ namespace ChildCare
 			try
 			{
 				IdLibrary.TriResult result;
-				string temp1 = "UPDATE " + aTableName + " SET ";
-				string temp2 = "UpperID = '" + SqlQuote(mUpperID) + "', LowerID = '" + SqlQuote(mLowerID) + "', RequestID = '" + SqlQuote(mRequestID) + "', MondayHours = " + mMondayHours + ", TuesdayHours = " + mTuesdayHours + ", WednesdayHours = " + mWednesdayHours + ", ThursdayHours = " + mThursdayHours + ", FridayHours = " + mFridayHours;
-				string temp3 = " WHERE LowerID =";
-				string temp4 = "'" + SqlQuote(mLowerID) + "'";
-				string temp5 = ";";
-				string command = temp1 + temp2 + temp3 + temp4 + temp5;
+				string command = "UPDATE " + aTableName + " SET "
+					+ "UpperID = '" + SqlQuote(mUpperID) + "', LowerID = '" + SqlQuote(mLowerID) + "', RequestID = '" + SqlQuote(mRequestID) + "', MondayHours = " + mMondayHours + ", TuesdayHours = " + mTuesdayHours + ", WednesdayHours = " + mWednesdayHours + ", ThursdayHours = " + mThursdayHours + ", FridayHours = " + mFridayHours
+					+ " WHERE LowerID ="
+					+ "'" + SqlQuote(mLowerID) + "'"
+					+ ";";
 
 				result = IdLibrary.RunSqlNonQuery(command,aConnection,aTrans,aDbName,aUserID,aPassword);
 				logger.Trace("UpdateRecordByLowerId: RunSqlNonQuery returned " + result);
@@ -758,10 +755,9 @@ namespace ChildCare
 
 			try
 			{
-				string temp1 = "SELECT ";
-				string temp2 = "UpperID, LowerID, RequestID, MondayHours, TuesdayHours, WednesdayHours, ThursdayHours, FridayHours";
-				string temp3 = " FROM " + aTableName + " WHERE " + aWhereClause + ";";
-				string command = temp1 + temp2 + temp3;
+				string command = "SELECT "
+					+ "UpperID, LowerID, RequestID, MondayHours, TuesdayHours, WednesdayHours, ThursdayHours, FridayHours"
+					+ " FROM " + aTableName + " WHERE " + aWhereClause + ";";
 
 				logger.Info("SqlOpen: command=[" + command + "]");
 

@@ -876,10 +876,9 @@ namespace ChildCare
             try
             {
                 TriResult rslt;
-                string command1 = "CREATE TABLE " + aTableName + "(";
-                string fieldDefs = "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), CurIdx int, Header varchar(255)";
-                string command3 = ")";
-                string command = command1 + fieldDefs + command3;
+                string command = "CREATE TABLE " + aTableName + "("
+                    + "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), CurIdx int, Header varchar(255)"
+                    + ")";
 
                 rslt = IdLibrary.RunSqlNonQuery(command, aConnection, aTrans, aDbName, aUserID, aPassword);
                 logger.Trace("CreateTable: RunSql returned " + rslt);
@@ -1084,19 +1083,12 @@ namespace ChildCare
             try
             {
                 TriResult rslt;
-                String command1;
-                String fields;
-                String currentOrArchiveValues;
-                String command2;
                 String command;
-                String subValues;
-
-                command1 = "INSERT INTO " + aTableName + " (";
-                fields = "UpperID, LowerID, CurIdx, Header";
-                currentOrArchiveValues = ") Values (";
-                subValues = "'" + SqlQuote(mUpperID) + "', '" + SqlQuote(mLowerID) + "', " + mCurIdx + ", '" + SqlQuote(mHeader) + "'";
-                command2 = ");";
-                command = command1 + fields + currentOrArchiveValues + subValues + command2;
+                command = "INSERT INTO " + aTableName + " ("
+                    + "UpperID, LowerID, CurIdx, Header"
+                    + ") Values ("
+                    + "'" + SqlQuote(mUpperID) + "', '" + SqlQuote(mLowerID) + "', " + mCurIdx + ", '" + SqlQuote(mHeader) + "'"
+                    + ");";
 
                 rslt = IdLibrary.RunSqlNonQuery(command, aConnection, aTrans, aDbName, aUserID, aPassword);
                 logger.Info("InsertRecord:2: RunSqlNonQuery returned " + rslt);
@@ -1209,22 +1201,15 @@ namespace ChildCare
             try
             {
                 TriResult rslt;
-                String command1;
-                String fields;
-                String matchClause;
-                String command2;
                 String command;
-                String command3;
-
-                command1 = "UPDATE " + aTableName + " SET ";
-                fields = "UpperID = '" + SqlQuote(mUpperID) + "', "
+                command = "UPDATE " + aTableName + " SET "
+                    + "UpperID = '" + SqlQuote(mUpperID) + "', "
                          + "LowerID = '" + SqlQuote(mLowerID) + "', "
                          + "CurIdx = " + mCurIdx + ", "
-                         + "Header = '" + SqlQuote(mHeader) + "'";
-                matchClause = " WHERE LowerID =";
-                command2 = "'" + SqlQuote(mLowerID) + "'";
-                command3 = ";";
-                command = command1 + fields + matchClause + command2 + command3;
+                         + "Header = '" + SqlQuote(mHeader) + "'"
+                    + " WHERE LowerID ="
+                    + "'" + SqlQuote(mLowerID) + "'"
+                    + ";";
 
                 rslt = IdLibrary.RunSqlNonQuery(command, aConnection, aTrans, aDbName, aUserID, aPassword);
                 logger.Info("UpdateRecordByLowerId:2: RunSqlNonQuery returned " + rslt);
@@ -1466,10 +1451,9 @@ namespace ChildCare
 
             try
             {
-                string command1 = "SELECT ";
-                string fields = "UpperID, LowerID, CurIdx, Header";
-                string command2 = " FROM " + aTableName + " WHERE " + aWhereClause + ";";
-                string command = command1 + fields + command2;
+                string command = "SELECT "
+                    + "UpperID, LowerID, CurIdx, Header"
+                    + " FROM " + aTableName + " WHERE " + aWhereClause + ";";
                 logger.Trace("SqlOpen: command=[" + command + "]");
 
                 SqlCommand myCommand = new SqlCommand(command, aConnection);

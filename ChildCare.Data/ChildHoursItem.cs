@@ -434,13 +434,9 @@ namespace ChildCare
                 //--------------------------------------BEGIN EDIT ZONE----------------------------------------
                 TriResult ures;
 
-                String tableName = "CREATE TABLE " + aTableName + "(";
-
-                String createItems = "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), RequestID UNIQUEIDENTIFIER DEFAULT NEWID(), MondayHours int, TuesdayHours int, WednesdayHours int, ThursdayHours int, FridayHours int";
-
-                String closer = ")";
-
-                String combined = tableName + createItems + closer;
+                String combined = "CREATE TABLE " + aTableName + "("
+                    + "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), RequestID UNIQUEIDENTIFIER DEFAULT NEWID(), MondayHours int, TuesdayHours int, WednesdayHours int, ThursdayHours int, FridayHours int"
+                    + ")";
 
                 ures = IdLibrary.RunSqlNonQuery(combined, aConnection, aTrans, aDbName, aUserID, aPassword);
 
@@ -567,17 +563,11 @@ namespace ChildCare
                 //--------------------------------------BEGIN EDIT ZONE----------------------------------------
                 TriResult ures;
 
-                String s0 = "INSERT INTO " + aTableName + " (";
-
-                String s1 = "UpperID, LowerID, RequestID, MondayHours, TuesdayHours, WednesdayHours, ThursdayHours, FridayHours";
-
-                String s2 = ") Values (";
-
-                String s3 = "'" + SqlEscape(mUpperID) + "', '" + SqlEscape(mLowerID) + "', '" + SqlEscape(mRequestID) + "', " + mMondayHours + ", " + mTuesdayHours + ", " + mWednesdayHours + ", " + mThursdayHours + ", " + mFridayHours;
-
-                String s4 = ");";
-
-                String buff = s0 + s1 + s2 + s3 + s4;
+                String buff = "INSERT INTO " + aTableName + " ("
+                    + "UpperID, LowerID, RequestID, MondayHours, TuesdayHours, WednesdayHours, ThursdayHours, FridayHours"
+                    + ") Values ("
+                    + "'" + SqlEscape(mUpperID) + "', '" + SqlEscape(mLowerID) + "', '" + SqlEscape(mRequestID) + "', " + mMondayHours + ", " + mTuesdayHours + ", " + mWednesdayHours + ", " + mThursdayHours + ", " + mFridayHours
+                    + ");";
 
                 ures = IdLibrary.RunSqlNonQuery(buff, aConnection, aTrans, aDbName, aUserID, aPassword);
                 logger.Info("InsertRecord:2: RunSqlNonQuery returned " + ures.ToString());
@@ -643,17 +633,11 @@ namespace ChildCare
                 //--------------------------------------BEGIN EDIT ZONE----------------------------------------
                 TriResult ures;
 
-                String s0 = "UPDATE " + aTableName + " SET ";
-
-                String s1 = "UpperID = '" + SqlEscape(mUpperID) + "', LowerID = '" + SqlEscape(mLowerID) + "', RequestID = '" + SqlEscape(mRequestID) + "', MondayHours = " + mMondayHours + ", TuesdayHours = " + mTuesdayHours + ", WednesdayHours = " + mWednesdayHours + ", ThursdayHours = " + mThursdayHours + ", FridayHours = " + mFridayHours ;
-
-                String s2 = " WHERE LowerID =";
-
-                String s3 = "'" + SqlEscape(mLowerID) + "'";
-
-                String s4 = ";";
-
-                String buff = s0 + s1 + s2 + s3 + s4;
+                String buff = "UPDATE " + aTableName + " SET "
+                    + "UpperID = '" + SqlEscape(mUpperID) + "', LowerID = '" + SqlEscape(mLowerID) + "', RequestID = '" + SqlEscape(mRequestID) + "', MondayHours = " + mMondayHours + ", TuesdayHours = " + mTuesdayHours + ", WednesdayHours = " + mWednesdayHours + ", ThursdayHours = " + mThursdayHours + ", FridayHours = " + mFridayHours
+                    + " WHERE LowerID ="
+                    + "'" + SqlEscape(mLowerID) + "'"
+                    + ";";
 
                 ures = IdLibrary.RunSqlNonQuery(buff, aConnection, aTrans, aDbName, aUserID, aPassword);
                 logger.Trace("UpdateRecordByLowerId: RunSqlNonQuery returned " + ures.ToString());

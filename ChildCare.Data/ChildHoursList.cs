@@ -691,10 +691,9 @@ namespace ChildCare
 
             try
             {
-                string command1 = "CREATE TABLE " + aTableName + "(";
-                string command2 = "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), CurIdx int, Header varchar(255)";
-                string command3 = ")";
-                string command = command1 + command2 + command3;
+                string command = "CREATE TABLE " + aTableName + "("
+                    + "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), CurIdx int, Header varchar(255)"
+                    + ")";
 
                 result = RunSqlNonQuery ( command, aConnection, aTrans, aDbName, aUserID, aPassword );
                 logger.Trace ("CreateTable: RunSql returned "+result.ToString());
@@ -820,12 +819,11 @@ namespace ChildCare
             try
             {
                 TriResult result;
-                string command1 = "INSERT INTO " + aTableName + " (";
-                string command2 = "UpperID, LowerID, CurIdx, Header";
-                string command3 = ") Values (";
-                string command4 = "'" + SqlQuote(mUpperID) + "', '" + SqlQuote(mLowerID) + "', " + mCurIdx + ", '" + SqlQuote(mHeader) + "'";
-                string command5 = ");";
-                string command = command1 + command2 + command3 + command4 + command5;
+                string command = "INSERT INTO " + aTableName + " ("
+                    + "UpperID, LowerID, CurIdx, Header"
+                    + ") Values ("
+                    + "'" + SqlQuote(mUpperID) + "', '" + SqlQuote(mLowerID) + "', " + mCurIdx + ", '" + SqlQuote(mHeader) + "'"
+                    + ");";
 
                 result = RunSqlNonQuery ( command, aConnection, aTrans, aDbName, aUserID, aPassword );
                 logger.Info ("InsertRecord:2: RunSqlNonQuery returned "+ result.ToString());
@@ -895,13 +893,12 @@ namespace ChildCare
             {
                 TriResult result;
 
-                string command1 = "UPDATE " + aTableName + " SET ";
-                string command2 = "UpperID = '" + SqlQuote(mUpperID) + "', LowerID = '" + SqlQuote(mLowerID) + "', CurIdx = " + mCurIdx 
-                                + ", Header = '" + SqlQuote(mHeader) + "'";
-                string command3 = " WHERE LowerID =";
-                string command4 = "'" + SqlQuote(mLowerID) + "'";
-                string command5 = ";";
-                string command = command1 + command2 + command3 + command4 + command5;
+                string command = "UPDATE " + aTableName + " SET "
+                    + "UpperID = '" + SqlQuote(mUpperID) + "', LowerID = '" + SqlQuote(mLowerID) + "', CurIdx = " + mCurIdx 
+                                + ", Header = '" + SqlQuote(mHeader) + "'"
+                    + " WHERE LowerID ="
+                    + "'" + SqlQuote(mLowerID) + "'"
+                    + ";";
 
                 result = RunSqlNonQuery ( command, aConnection, aTrans, aDbName, aUserID, aPassword );
                 logger.Info ("UpdateRecordByLowerId:2: RunSqlNonQuery returned "+ result.ToString());
@@ -1052,14 +1049,13 @@ namespace ChildCare
             SqlDataReader myReader = null;
             try
             {
-                string command1 = "SELECT ";
-                string command2 = "UpperID, LowerID, CurIdx, Header";
-                string command3 = " FROM " + aTableName + " WHERE " + aWhereClause + ";";
-                string command4 = command1 + command2 + command3;
-                logger.Trace ("SqlOpen: command=[" + command4 + "]");
+                string command = "SELECT "
+                    + "UpperID, LowerID, CurIdx, Header"
+                    + " FROM " + aTableName + " WHERE " + aWhereClause + ";";
+                logger.Trace ("SqlOpen: command=[" + command + "]");
 
                 // use SqlCommand object with select command string and SqlConnection
-                SqlCommand myCommand = new SqlCommand ( command4, aConnection );
+                SqlCommand myCommand = new SqlCommand ( command, aConnection );
 
                 // execute the command and return a SqlDataReader
                 myReader = myCommand.ExecuteReader ();

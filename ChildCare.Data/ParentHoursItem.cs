@@ -359,10 +359,9 @@ namespace ChildCare
     {
       try
       {
-        String part1 = "CREATE TABLE " + aTableName + "(";
-        String part2 = "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), Vendor varchar(255), ClaimID varchar(255), WeekEndSaturday varchar(255), Rate int";
-        String part3 = ")";
-        String sqlCommand = part1 + part2 + part3;
+        String sqlCommand = "CREATE TABLE " + aTableName + "("
+            + "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), Vendor varchar(255), ClaimID varchar(255), WeekEndSaturday varchar(255), Rate int"
+            + ")";
 
         TriResult retRs = IdLibrary.RunSqlNonQuery(sqlCommand, aConnection, aTrans, aDbName, aUserID, aPassword);
         logger.Trace("CreateTable: RunSql returned " + retRs);
@@ -464,13 +463,11 @@ namespace ChildCare
     {
       try
       {
-        String part1 = "INSERT INTO " + aTableName + " (";
-        String part2 = "UpperID, LowerID, Vendor, ClaimID, WeekEndSaturday, Rate";
-        String part3 = ") Values (";
-        String part4 = "'" + SqlEscape(mUpperID) + "', '" + SqlEscape(mLowerID) + "', '" + SqlEscape(mVendor) + "', '" + SqlEscape(mClaimID) + "', '" + SqlEscape(mWeekEndSaturday) + "', " + mRate;
-
-        String part5 = ");";
-        String sqlCommand = part1 + part2 + part3 + part4 + part5;
+        String sqlCommand = "INSERT INTO " + aTableName + " ("
+            + "UpperID, LowerID, Vendor, ClaimID, WeekEndSaturday, Rate"
+            + ") Values ("
+            + "'" + SqlEscape(mUpperID) + "', '" + SqlEscape(mLowerID) + "', '" + SqlEscape(mVendor) + "', '" + SqlEscape(mClaimID) + "', '" + SqlEscape(mWeekEndSaturday) + "', " + mRate
+            + ");";
 
         TriResult retRs = IdLibrary.RunSqlNonQuery(sqlCommand, aConnection, aTrans, aDbName, aUserID, aPassword);
         logger.Info("InsertRecord:2: RunSqlNonQuery returned " + retRs);
@@ -524,14 +521,12 @@ namespace ChildCare
     {
       try
       {
-        String part1 = "UPDATE " + aTableName + " SET ";
-        String part2 = "UpperID = '" + SqlEscape(mUpperID) + "', LowerID = '" + SqlEscape(mLowerID) + "', Vendor = '" + SqlEscape(mVendor)
-                            + "', ClaimID = '" + SqlEscape(mClaimID) + "', WeekEndSaturday = '" + SqlEscape(mWeekEndSaturday) + "', Rate = " + mRate;
-        String part3 = " WHERE LowerID =";
-        String part4 = "'" + SqlEscape(mLowerID) + "'";
-
-        String part5 = ";";
-        String sqlCommand = part1 + part2 + part3 + part4 + part5;
+        String sqlCommand = "UPDATE " + aTableName + " SET "
+            + "UpperID = '" + SqlEscape(mUpperID) + "', LowerID = '" + SqlEscape(mLowerID) + "', Vendor = '" + SqlEscape(mVendor)
+                            + "', ClaimID = '" + SqlEscape(mClaimID) + "', WeekEndSaturday = '" + SqlEscape(mWeekEndSaturday) + "', Rate = " + mRate
+            + " WHERE LowerID ="
+            + "'" + SqlEscape(mLowerID) + "'"
+            + ";";
 
         TriResult retRs = IdLibrary.RunSqlNonQuery(sqlCommand, aConnection, aTrans, aDbName, aUserID, aPassword);
         logger.Trace("UpdateRecordByLowerId: RunSqlNonQuery returned " + retRs);
@@ -632,11 +627,9 @@ namespace ChildCare
     {
       SqlDataReader myReader = null;
       try{
-        String part1 = "SELECT ";
-        String part2 = "UpperID, LowerID, Vendor, ClaimID, WeekEndSaturday, Rate";
-        String part3 = " FROM " + aTableName + " WHERE " + aWhereClause + ";";
-
-        String sqlCommand = part1 + part2 + part3;
+        String sqlCommand = "SELECT "
+            + "UpperID, LowerID, Vendor, ClaimID, WeekEndSaturday, Rate"
+            + " FROM " + aTableName + " WHERE " + aWhereClause + ";";
         logger.Info("SqlOpen: command=[" + sqlCommand + "]");
 
         SqlCommand cmd = new SqlCommand(sqlCommand, aConnection);

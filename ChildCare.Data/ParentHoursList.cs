@@ -589,12 +589,11 @@ namespace ChildCare {
 
     public TriResult InsertRecord(string aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aDbName, string aUserID, string aPassword) {
       try {
-        string start = "INSERT INTO " + aTableName + " (";
-        string cols = "UpperID, LowerID, CurIdx, Header";
-        string mid = ") Values (";
-        string vals = "'" + SqlQuote(mUpperID) + "', '" + SqlQuote(mLowerID) + "', " + mCurIdx + ", '" + SqlQuote(mHeader) + "'";
-        string end = ");";
-        string statement = start + cols + mid + vals + end;
+        string statement = "INSERT INTO " + aTableName + " ("
+            + "UpperID, LowerID, CurIdx, Header"
+            + ") Values ("
+            + "'" + SqlQuote(mUpperID) + "', '" + SqlQuote(mLowerID) + "', " + mCurIdx + ", '" + SqlQuote(mHeader) + "'"
+            + ");";
         TriResult result;
 
         result = RunSqlNonQuery(statement, aConnection, aTrans, aDbName, aUserID, aPassword);
@@ -647,12 +646,11 @@ namespace ChildCare {
 
     public TriResult UpdateRecordByLowerId(string aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aDbName, string aUserID, string aPassword) {
       try {
-        string start = "UPDATE " + aTableName + " SET ";
-        string cols = "UpperID = '" + SqlQuote(mUpperID) + "', LowerID = '" + SqlQuote(mLowerID) + "', CurIdx = " + mCurIdx + ", Header = '" + SqlQuote(mHeader) + "'";
-        string mid = " WHERE LowerID =";
-        string vals = "'" + SqlQuote(mLowerID) + "'";
-        string end = ";";
-        string statement = start + cols + mid + vals + end;
+        string statement = "UPDATE " + aTableName + " SET "
+            + "UpperID = '" + SqlQuote(mUpperID) + "', LowerID = '" + SqlQuote(mLowerID) + "', CurIdx = " + mCurIdx + ", Header = '" + SqlQuote(mHeader) + "'"
+            + " WHERE LowerID ="
+            + "'" + SqlQuote(mLowerID) + "'"
+            + ";";
         TriResult result;
 
         result = RunSqlNonQuery(statement, aConnection, aTrans, aDbName, aUserID, aPassword);
@@ -766,10 +764,9 @@ namespace ChildCare {
       SqlDataReader myReader = null;
 
       try {
-        string start = "SELECT ";
-        string cols = "UpperID, LowerID, CurIdx, Header";
-        string mid = " FROM " + aTableName + " WHERE " + aWhereClause + ";";
-        string command = start + cols + mid;
+        string command = "SELECT "
+            + "UpperID, LowerID, CurIdx, Header"
+            + " FROM " + aTableName + " WHERE " + aWhereClause + ";";
         logger.Trace("SqlOpen: command=[" + command + "]");
         SqlCommand myCommand = new SqlCommand(command, aConnection);
         myReader = myCommand.ExecuteReader();
