@@ -477,15 +477,13 @@ namespace ChildCare
         /// Output the data to our standard places
         public void Logit(LogLevel aLevel, string aIndent, string aHeader)
         {
-            string toOut = LogitToString(aLevel, aIndent, aHeader);
-            logger.Log(aLevel, toOut);
+            logger.Log(aLevel, LogitToString(aLevel, aIndent, aHeader));
         }
 
         /// Output the data to our standard places, long version
         public void LogitL(LogLevel aLevel, string aIndent, string aHeader)
         {
-            string toOut = LogitLToString(aLevel, aIndent, aHeader);
-            logger.Log(aLevel, toOut);
+            logger.Log(aLevel, LogitLToString(aLevel, aIndent, aHeader));
         }
         /// Build a string from all the data
         public string LogitToString(LogLevel aLevel, string aIndent, string aHeader)

@@ -133,15 +133,13 @@ namespace ChildCare
         // Handy utility to log an item with level and header
         public void Logit(LogLevel aLevel, string aIndent, string aHeader)
         {
-            string buff = LogitToString(aLevel, aIndent, aHeader);
-            logger.Log(aLevel, buff);
+            logger.Log(aLevel, LogitToString(aLevel, aIndent, aHeader));
         }
 
         // Handy utility to log a long item with level and header
         public void LogitL(LogLevel aLevel, string aIndent, string aHeader)
         {
-            string buff = LogitLToString(aLevel, aIndent, aHeader);
-            logger.Log(aLevel, buff);
+            logger.Log(aLevel, LogitLToString(aLevel, aIndent, aHeader));
         }
 
         // Handy utility to log an item with level and header

@@ -222,13 +222,11 @@ namespace ChildCare {
     }
 
     public void Logit(LogLevel aLevel, string aIndent, string aHeader ) {
-      string line = LogitToString(aLevel, aIndent, aHeader );
-      logger.Log(aLevel, line);
+      logger.Log(aLevel, LogitToString(aLevel, aIndent, aHeader ));
     }
 
     public void LogitL(LogLevel aLevel, string aIndent, string aHeader ) {
-      string line = LogitLToString(aLevel, aIndent, aHeader );
-      logger.Log(aLevel, line);
+      logger.Log(aLevel, LogitLToString(aLevel, aIndent, aHeader ));
     }
 
     public string LogitToString(LogLevel aLevel, string aIndent, string aHeader ) {
